@@ -1,0 +1,148 @@
+#define DEBUG
+using System.Diagnostics;
+using System.Resources;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Navigation;
+using Microsoft.Phone.Controls;
+using Microsoft.Phone.Shell;
+
+namespace Baozou
+{
+    public partial class App : Application
+    {
+      
+        /// <summary>
+        /// The handler is attached before InitializeComponent so that exceptions raised while the
+        /// XAML loads also reach it.
+        /// </summary>
+        public App()
+        {
+            
+            
+            // Global handler for uncaught exceptions. 
+            UnhandledException += Application_UnhandledException;
+            
+            
+            // Standard Silverlight initialization
+            InitializeComponent();
+
+      
+            // Phone-specific initialization
+            InitializePhoneApplication();
+           
+
+            // Show graphics profiling information while debugging.
+            if (Debugger.IsAttached)
+            {
+                // Display the current frame rate counters.
+                Application.Current.Host.Settings.EnableFrameRateCounter = true;
+                // Prevent the screen from turning off while under the debugger by disabling
+                // the application's idle detection.
+                // Caution:- Use this under debug mode only. Application that disables user idle detection will continue to run
+                // and consume battery power when the user is not using the phone.
+                PhoneApplicationService.Current.UserIdleDetectionMode = IdleDetectionMode.Disabled;
+            }
+
+        }
+
+        // Code to execute when the application is launching (eg, from Start)
+        // This code will not execute when the application is reactivated
+        private void Application_Launching(object sender, LaunchingEventArgs e)
+        {
+        }
+
+
+        
+
+
+        // Code to execute when the application is activated (brought to foreground)
+        // This code will not execute when the application is first launched
+        private void Application_Activated(object sender, ActivatedEventArgs e)
+        {
+        }
+
+        // Code to execute when the application is deactivated (sent to background)
+        // This code will not execute when the application is closing
+        private void Application_Deactivated(object sender, DeactivatedEventArgs e)
+        {
+        }
+
+        // Code to execute when the application is closing (eg, user hit Back)
+        // This code will not execute when the application is deactivated
+        private void Application_Closing(object sender, ClosingEventArgs e)
+        {
+        }
+
+        // Code to execute if a navigation fails
+        private void RootFrame_NavigationFailed(object sender, NavigationFailedEventArgs e)
+        {
+            // e.Handled is not set here, so the failure is not marked handled. Breaking happens
+            // only while a debugger is attached.
+            if (Debugger.IsAttached)
+            {
+                // A navigation has failed; break into the debugger
+                Debugger.Break();
+            }
+        }
+
+        // Code to execute on Unhandled Exceptions
+        private void Application_UnhandledException(object sender, ApplicationUnhandledExceptionEventArgs e)
+        {
+            // e.Handled is never set, so outside the debugger the exception still ends the
+            // application.
+            if (Debugger.IsAttached)
+            {
+                // An unhandled exception has occurred; break into the debugger
+                Debugger.Break();
+            }
+        }
+
+        #region Phone application initialization
+
+        // Avoid double-initialization
+        private bool phoneApplicationInitialized = false;
+
+        // Do not add any additional code to this method
+        private void InitializePhoneApplication()
+        {
+            // This guard stops a second call from creating a second frame and attaching its
+            // handlers twice.
+            if (phoneApplicationInitialized)
+                return;
+
+          
+
+            // Create the frame but don't set it as RootVisual yet; this allows the splash
+            // screen to remain active until the application is ready to render.
+            RootFrame = new Microsoft.Phone.Controls.PhoneApplicationFrame();
+         
+            // RootVisual is assigned only after the first navigation completes, so the splash
+            // screen stays up until the first page can render. The handler then removes itself.
+            RootFrame.Navigated += CompleteInitializePhoneApplication;
+
+            // Handle navigation failures
+            RootFrame.NavigationFailed += RootFrame_NavigationFailed;
+
+            // Ensure we don't initialize again
+            phoneApplicationInitialized = true;
+        }
+
+        // Do not add any additional code to this method
+        private void CompleteInitializePhoneApplication(object sender, NavigationEventArgs e)
+        {
+            // Set the root visual to allow the application to render
+            if (RootVisual != RootFrame)
+                RootVisual = RootFrame;
+
+            // Remove this handler since it is no longer needed
+            RootFrame.Navigated -= CompleteInitializePhoneApplication;
+        }
+        #endregion
+
+        /// <summary>
+        /// The setter is private. It is assigned only once, in InitializePhoneApplication.
+        /// </summary>
+        public PhoneApplicationFrame RootFrame { get; private set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Prironor.calnoNo.WindowsPhone.Tools
+{
+    public class DataCollection
+    {
+
+    }
+}

@@ -1,0 +1,58 @@
+using System;
+using Prironor.calnoNo.WindowsPhone.Tools.Security;
+
+namespace Prironor.calnoNo.WindowsPhone.Tools
+{
+    /// <summary>
+    /// 加密解密入口
+    /// </summary>
+    public class EnDnManger
+    {
+        /// <summary>
+        /// 加密及添加请求任务
+        /// </summary>
+        /// <param name="_dataStr">请求数据</param>
+        /// <param name="_action"></param>
+        /// <param name="_targetAction"></param>
+        /// <param name="requestURI"></param>
+        public static void Entry(string _dataStr, Action<string, Action<string>,string> _action, Action<string> _targetAction,string requestURI)
+        {
+            try
+            {
+                string entryStr= _EnDnBase.Encrypt(_dataStr);
+                if (!string.IsNullOrEmpty(entryStr))
+                {
+                    _action(entryStr, _targetAction,requestURI);
+                    _action = null;
+                }
+            }
+            catch (Exception ex)
+            {
+
+              
+            }
+        }
+        /// <summary>
+        /// 解密
+        /// </summary>
+        /// <param name="_dataStr">响应数据</param>
+        /// <param name="_action"></param>
+        public static void Dntry(string _dataStr, Action<string> _action)
+        {
+            try
+            {
+                string returndataStr = _EnDnBase.Decrypt(_dataStr);
+                if (!string.IsNullOrEmpty(returndataStr))
+                {
+                    _action(returndataStr);
+                    _action = null;
+                }
+            }
+            catch (Exception ex)
+            {
+               
+            }
+        }
+        static EnDnBase _EnDnBase = new MtCalnoNoEntry();
+    }
+}
