@@ -9,6 +9,7 @@ namespace Prironor.calnoNo.WindowsPhone.Models
         BG_ON = 0,
         [Description("隐藏")]
         BG_OFF = 1,
+        TransparentBG = BG_OFF,
     }
 
     [Description("是否启用调试模式，将会输出 SDK 运行信息，默认关闭")]
@@ -56,5 +57,6 @@ namespace Prironor.calnoNo.WindowsPhone.Models
         REFRESH_MODE_AUTO = 0,
         [Description("手动请求广告模式")]
         REFRESH_MODE_MANUAL = 1,
+        StopRefresh = REFRESH_MODE_MANUAL,
     }
 }

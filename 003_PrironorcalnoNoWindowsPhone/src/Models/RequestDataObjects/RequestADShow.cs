@@ -15,8 +15,8 @@ namespace Prironor.calnoNo.WindowsPhone.Models.RequestDataObjects
         public RequestADShow(string _ID)
         {
             ID = _ID;
-            LA =  RequestDataObjects.RequestDataController.Latitude;
-            LO = RequestDataObjects.RequestDataController.Longitude;
+            LA =  RequestDataController.Latitude;
+            LO = RequestDataController.Longitude;
         }
     }
 

@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("WindowsPhone")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+5ce274fbb3cdd47f4c7be40ae7ec7faa294aaa3d")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+ecb528c27dbbcd37c85ecd676c926d91dd63776b")]
 [assembly: System.Reflection.AssemblyProductAttribute("WindowsPhone")]
 [assembly: System.Reflection.AssemblyTitleAttribute("WindowsPhone")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
