@@ -61,7 +61,7 @@ namespace Servers
                 const string head = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><response xmlns=\"http://soma.smaato.com/oapi/\">";
                 string space = r.Query["adspace"];
                 if (!long.TryParse(space, out _) || !long.TryParse(r.Query["pub"], out _) || r.Query["format"] != "IMG")
-                    return Results.Text(head + "<status>error</status><error><code>107</code><desc>Invalid adspace or publisher</desc></error></response>", "text/xml");
+                    return Results.Text(head + "<status>error</status></response>", "text/xml");
                 return Results.Text(head + "<status>success</status><ads><ad type=\"IMG\" width=\"480\" height=\"72\">"
                     + "<link>http://soma.smaato.net/pic/banner.png</link>"
                     + "<action type=\"LINK\" target=\"http://www.example.com/smaato?adspace=" + space + "\"/>"
@@ -74,7 +74,7 @@ namespace Servers
         static void Record(string kind, HttpRequest r)
         {
             string sign = r.Headers["c"];
-            Received.Enqueue(kind + " " + r.QueryString.Value.TrimStart('?') + (sign == null ? "" : " c=" + sign));
+            Received.Enqueue(kind + " " + r.QueryString.Value?.TrimStart('?') + (sign == null ? "" : " c=" + sign));
         }
 
         /// <summary>Answers the ad held for the nid sent (the exchange swaps the held ads in turn); serving it counts as its impression.</summary>
@@ -85,14 +85,14 @@ namespace Servers
             string nid = type == 45 ? ads.ElementAt((Interlocked.Increment(ref exchangeTurn) - 1) % ads.Count).Key : r.Query["nid"];
             if (nid == null || !ads.ContainsKey(nid))
                 return Results.Text("");
-            var q = r.Query;
+            string appid = r.Query["appid"], country = r.Query["country"], client = r.Query["client"], uuid = r.Query["uuid"];
             // Premium requests carry the MD5 sign of their fields in the "c" header.
-            if (type == 27 && !string.Equals(r.Headers["c"], Md5(q["appid"] + type + q["country"] + q["client"] + q["nt"] + q["uuid"] + q["nid"] + "YOUR_REQUEST_SIGNING_KEY"), StringComparison.OrdinalIgnoreCase))
+            if (type == 27 && !string.Equals(r.Headers["c"], Md5(appid + type + country + client + r.Query["nt"] + uuid + nid + "YOUR_REQUEST_SIGNING_KEY"), StringComparison.OrdinalIgnoreCase))
                 return Results.Text("");
             var ad = ads[nid].DeepClone().AsObject();
             ad["cid"] = nid;
-            ad["metrics_url"] = "http://clk.adserver.example/exclick.ashx?appid=" + Uri.EscapeDataString(q["appid"].ToString()) + "&nid=" + nid + "&type=" + type
-                + "&uuid=" + q["uuid"] + "&client=" + q["client"] + "&adtype=" + q["adtype"] + "&country=" + q["country"];
+            ad["metrics_url"] = "http://clk.adserver.example/exclick.ashx?appid=" + Uri.EscapeDataString(appid ?? "") + "&nid=" + nid + "&type=" + type
+                + "&uuid=" + uuid + "&client=" + client + "&adtype=" + r.Query["adtype"] + "&country=" + country;
             return Results.Text(ad.ToJsonString(), "application/json");
         }
 

@@ -217,7 +217,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
             ConstDataController.WBBanner.ScriptNotify += _tempScriptHandler = (notifySender, notifyArgs) =>
             {
                 string[] parts = notifyArgs.Value.Split(';');
-                string jsonParams = HttpUtility.UrlDecode(parts[1]);
+                string jsonParams = System.Net.HttpUtility.UrlDecode(parts[1]);
                 if (!string.IsNullOrEmpty(parts[0]))
                     JSInterActionManager.CallSDK(parts[0], jsonParams, ConstDataController.WBBanner, parts[2]);
             };

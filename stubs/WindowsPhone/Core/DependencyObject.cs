@@ -172,6 +172,7 @@ namespace System.Windows
         public Transform RenderTransform { get; set; }
         public Point RenderTransformOrigin { get; set; }
         public bool IsHitTestVisible { get; set; } = true;
+        public Projection Projection { get; set; }
 
         public event EventHandler<GestureEventArgs> Tap, DoubleTap, Hold;
         public event MouseButtonEventHandler MouseLeftButtonDown, MouseLeftButtonUp;

@@ -179,7 +179,7 @@ namespace System.Windows.Markup
             }
             if (obj is ResourceDictionary || obj is Application || (obj is FrameworkElement && el.Elements().Any(e => e.Name.LocalName.EndsWith(".Resources"))))
                 FillResources(obj, el, ctx);
-            foreach (var child in el.Elements())
+            foreach (var child in obj is ResourceDictionary ? new XElement[0] : el.Elements())
             {
                 var local = child.Name.LocalName;
                 int dot = local.IndexOf('.');

@@ -40,7 +40,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
                     break;
                 case "2":
                     //重新上线
-                    RequestController.IsOnline = OnlineState.Online_Disabled;
+                    RequestController.IsOnline = Models.OnlineState.Online_Disabled;
                     RequestController.ReTryOnline(data.MSG);
                     LogTools.Log("您的Session ID 已经失效.即将重新上线.");   
                     CalnoNoEventHandlers.CalnoNoError(ErrorCode.kAErrorServerError);
