@@ -119,7 +119,7 @@ namespace pridaTo
                         PriveVoView.PriorityRefresh(model);
                     break;
                 case PriveVoNetwork.CalnoNo:
-                    if (FileExists("Mt.calnoNo.WindowsPhone"))
+                    if (FileExists("Prironor.calnoNo.WindowsPhone"))
                     {
                         PriveVoView.AdRequest();
                         CalnoNoAd = new CalnoNoAdapter(PriveVoView, model);
