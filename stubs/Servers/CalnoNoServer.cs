@@ -1,7 +1,8 @@
 // Stand-in for the calnoNo ad server (ad.adservice.example): the SDK's protocol under /rest/ (online,
 // ads, banner/show, ad/show, ad/finish; each a form post data=<encrypted JSON> answered encrypted the
 // same way with the SDK's own MtCalnoNoEntry), the session cookie "req", and the banner and ad pages
-// it hands out. A plain ad service: a fixed list of ads served in turn, counts kept in memory.
+// it hands out. A plain ad service: a fixed list of ads served in turn, counts kept in memory;
+// NoFill makes it answer "ads" with no ad, ExpireSessions forgets every session.
 using System;
 using System.Collections.Concurrent;
 using System.IO;
@@ -25,6 +26,9 @@ namespace Servers
         static readonly MtCalnoNoEntry Crypto = new MtCalnoNoEntry();
         static readonly ConcurrentDictionary<string, string> Sessions = new ConcurrentDictionary<string, string>();
         static int served;
+
+        /// <summary>While true, "ads" answers with an empty ad list (no fill).</summary>
+        public static bool NoFill;
 
         /// <summary>Counts per "<request>:<ad id>", e.g. "ads:1001", "banner/show:1001", "ad/show:1001" (clicks), "ad/finish:1001".</summary>
         public static readonly ConcurrentDictionary<string, int> Counts = new ConcurrentDictionary<string, int>();
@@ -63,11 +67,15 @@ namespace Servers
                 }
                 else if (step == "2")
                 {
-                    var ad = Ads[(Interlocked.Increment(ref served) - 1) % Ads.Length];
-                    Counts.AddOrUpdate("ads:" + ad[0], 1, (k, n) => n + 1);
-                    reply = Reply(step, "1", "ok");
+                    reply = Reply(step, "1", NoFill ? "no fill" : "ok");
                     reply["HN"] = PageHost;
-                    reply["IDL"] = new JsonArray(new JsonObject { ["ID"] = ad[0], ["BU"] = "banner?id=" + ad[0], ["AA"] = new JsonObject { ["ADDR"] = "ad?id=" + ad[0] } });
+                    reply["IDL"] = new JsonArray();
+                    if (!NoFill)
+                    {
+                        var ad = Ads[(Interlocked.Increment(ref served) - 1) % Ads.Length];
+                        Counts.AddOrUpdate("ads:" + ad[0], 1, (k, n) => n + 1);
+                        reply["IDL"].AsArray().Add(new JsonObject { ["ID"] = ad[0], ["BU"] = "banner?id=" + ad[0], ["AA"] = new JsonObject { ["ADDR"] = "ad?id=" + ad[0] } });
+                    }
                 }
                 else if (!Ads.Any(a => a[0] == (string)data["ID"]))
                 {
@@ -123,12 +131,12 @@ namespace Servers
                     new[] { "Vibrate", "vibrator", "{\"ADDR\":\"300\"}" },
                     new[] { "Open this ad again", "loadAd", "{\"ADDR\":\"" + PageHost + "ad?id=" + id + "\"}" },
                 };
-                var body = new StringBuilder("<body><h1>" + ad[1] + "</h1><img src=\"res/ad.png\" />\n");
+                var body = new StringBuilder("<body><h1>" + ad[1] + "</h1><div id=\"result\"></div><img src=\"res/ad.png\" />\n");
                 foreach (var l in links)
                 {
                     body.Append("<p><a onclick=\"" + Notify(l[1], l[2], l[1]) + "\">" + l[0] + "</a></p>\n");
                 }
-                body.Append("<div id=\"result\"></div>\n<script type=\"text/javascript\">\nfunction resultForCallback(id, value) {\n    document.getElementById('result').innerHTML = id + ': ' + value;\n}\n</script></body>");
+                body.Append("<script type=\"text/javascript\">\nfunction resultForCallback(id, value) {\n    document.getElementById('result').innerHTML = id + ': ' + value;\n}\n</script></body>");
                 return Html(body.ToString());
             }).RequireHost(Host);
 
@@ -138,6 +146,11 @@ namespace Servers
                 var path = Path.Combine(StubServers.DataDir, "calnono", Path.GetFileName(file));
                 return File.Exists(path) ? Results.File(path, "image/png") : Results.NotFound();
             }).RequireHost(Host);
+        }
+
+        public static void ExpireSessions()
+        {
+            Sessions.Clear();
         }
 
         // a known app code gets a session (the one it presents, or a new one) and, when its

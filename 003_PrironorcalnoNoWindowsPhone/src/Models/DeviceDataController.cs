@@ -92,8 +92,9 @@ namespace Prironor.calnoNo.WindowsPhone.Models
             {
                 try
                 {
-                    StreamResourceInfo _info = Application.GetResourceStream(new Uri("WMAppManifest.xml", UriKind.Relative));
-                    return XDocument.Load(_info.Stream).Root.Element("App").Attribute("ProductID").Value;
+                    StreamResourceInfo _info = Application.GetResourceStream(new Uri("Properties/WMAppManifest.xml", UriKind.Relative));
+                    XElement _root = XDocument.Load(_info.Stream).Root;
+                    return _root.Element(_root.Name.Namespace + "App").Attribute("ProductID").Value;
                 }
                 catch (Exception)
                 {

@@ -151,7 +151,7 @@ namespace PhoneHost
                 case TextBox t: return t.Text;
                 case HubTile h: return h.Title;
                 case WebBrowser w: return w.Text != null && w.Text.Length > 120 ? w.Text.Substring(0, 120) + "..." : w.Text;
-                case ContentControl c: return c.Content as string;
+                case ContentControl c: return c.Content as string ?? ((c.Background as ImageBrush)?.ImageSource as BitmapImage)?.UriSource?.OriginalString;
                 default: return null;
             }
         }

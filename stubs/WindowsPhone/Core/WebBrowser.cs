@@ -1,6 +1,7 @@
 // Stand-in for the phone's WebBrowser control (a renderer, kept plain): it fetches the page over
 // HTTP, keeps its text and links, runs its scripts and body onload in Jint when IsScriptEnabled,
-// with window.external.notify raising ScriptNotify and navigator.userAgent set; a tap on a link's
+// with window.external.notify raising ScriptNotify, navigator.userAgent set and an element's
+// innerHTML (found by id) changing what the page shows; a tap on a link's
 // text runs that link's onclick (the body's onclick where no link has that text).
 using System;
 using System.Collections.Generic;
@@ -24,7 +25,7 @@ namespace Microsoft.Phone.Controls
         internal const string UserAgent = "Mozilla/4.0 (compatible; MSIE 7.0; Windows Phone OS 7.0; Trident/3.1; IEMobile/7.0)";
         static readonly HttpClient http = new HttpClient();
         Engine engine;
-        string bodyOnclick;
+        string bodyOnclick, page;
         int navigation;
 
         public bool IsScriptEnabled { get; set; }
@@ -70,26 +71,36 @@ namespace Microsoft.Phone.Controls
 
         void Show(string html, Uri uri)
         {
-            Links.Clear();
-            foreach (Match m in Regex.Matches(html, @"<a\b([^>]*)>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
-                Links.Add(new KeyValuePair<string, string>(Plain(m.Groups[2].Value), Attribute(m.Groups[1].Value, "onclick") ?? ""));
             var body = Regex.Match(html, @"<body\b([^>]*)>(.*?)(</body>|$)", RegexOptions.Singleline | RegexOptions.IgnoreCase);
             bodyOnclick = body.Success ? Attribute(body.Groups[1].Value, "onclick") : null;
-            Text = Plain(body.Success ? body.Groups[2].Value : html);
+            Render(body.Success ? body.Groups[2].Value : html);
             engine = null;
             if (IsScriptEnabled)
             {
                 engine = new Engine();
                 engine.SetValue("__notify", new Action<string>(v => ScriptNotify?.Invoke(this, new NotifyEventArgs { Value = v })));
+                // a script's innerHTML on an element with an id changes what the page shows
+                engine.SetValue("__html", new Action<string, string>((id, v) => Render(Regex.Replace(page, @"(<(\w+)\b[^>]*\bid=[""']" + Regex.Escape(id) + @"[""'][^>]*>).*?(</\2>)", m => m.Groups[1].Value + v + m.Groups[3].Value, RegexOptions.Singleline))));
                 engine.Execute("var window = this; window.external = { notify: function (v) { __notify(String(v)); } };" +
                     "var navigator = { userAgent: '" + UserAgent + "' }; var __elements = {};" +
-                    "var document = { getElementById: function (id) { return __elements[id] || (__elements[id] = { id: id, innerHTML: '', style: {} }); } };" +
+                    "var document = { getElementById: function (id) { var e = __elements[id], h = ''; if (!e) { e = __elements[id] = { id: id, style: {} };" +
+                    " Object.defineProperty(e, 'innerHTML', { get: function () { return h; }, set: function (v) { h = String(v); __html(id, h); } }); } return e; } };" +
                     "var location = { href: '" + uri + "' };");
                 foreach (Match m in Regex.Matches(html, @"<script\b[^>]*>(.*?)</script>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
                     Run(m.Groups[1].Value);
                 if (body.Success) Run(Attribute(body.Groups[1].Value, "onload"));
             }
             LoadCompleted?.Invoke(this, new NavigationEventArgs { Uri = uri, Content = this });
+        }
+
+        /// <summary>Shows the page body's markup: its text and links.</summary>
+        void Render(string markup)
+        {
+            page = markup;
+            Links.Clear();
+            foreach (Match m in Regex.Matches(markup, @"<a\b([^>]*)>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase))
+                Links.Add(new KeyValuePair<string, string>(Plain(m.Groups[2].Value), Attribute(m.Groups[1].Value, "onclick") ?? ""));
+            Text = Plain(markup);
         }
 
         void Run(string script)
