@@ -1,7 +1,9 @@
 // Stand-in for pridaTo's outside services: the ad-configuration servers (cfg.adserver.*), the
 // custom-ad server (cus.adserver.example) and its pictures, the request, impression, click, blank
 // and audience report servers, the geocoder at maps.google.com and Smaato's ad server. Data is
-// under data/privevo: <appid>.json (configuration), ads.json (custom ads by nid), places.json.
+// under data/privevo: <appid>.json (configuration; <appid>.<country>.json for a country that has its
+// own), ads.json (custom ads by nid), places.json. Hosts named in the PRIVEVO_DOWN setting (comma
+// separated) are down: they answer 503.
 using System;
 using System.Collections.Concurrent;
 using System.Globalization;
@@ -27,10 +29,19 @@ namespace Servers
 
         public static void Map(WebApplication app)
         {
+            app.Use(async (ctx, next) =>
+            {
+                if (("," + Environment.GetEnvironmentVariable("PRIVEVO_DOWN") + ",").Contains("," + ctx.Request.Host.Host + ","))
+                    ctx.Response.StatusCode = 503;
+                else
+                    await next();
+            });
             app.MapGet("/getinfo.ashx", (HttpRequest r) =>
             {
                 Record("getinfo", r);
-                string file = Path.Combine(Dir, Path.GetFileName(r.Query["appid"] + ".json"));
+                string file = Path.Combine(Dir, Path.GetFileName(r.Query["appid"] + "." + r.Query["country"] + ".json"));
+                if (!File.Exists(file))
+                    file = Path.Combine(Dir, Path.GetFileName(r.Query["appid"] + ".json"));
                 if (string.IsNullOrEmpty(r.Query["appid"]) || !File.Exists(file))
                     return Results.NotFound();
                 var config = JsonNode.Parse(File.ReadAllText(file));

@@ -1,5 +1,6 @@
-// Stand-in for Silverlight's System.Windows.Media.Animation: a storyboard runs for its longest
-// child's duration, then sets each animated property to its final value and raises Completed.
+// Stand-in for Silverlight's System.Windows.Media.Animation: a storyboard sets each animated property
+// to its start value (From), runs for its longest child's duration, then sets each to its final value
+// and raises Completed.
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
@@ -37,6 +38,7 @@ namespace System.Windows.Media.Animation
         public void Begin()
         {
             Stop();
+            foreach (var a in Children.OfType<DoubleAnimation>().Where(a => a.From.HasValue)) Apply(a, a.From.Value);
             int mine = ++run;
             var length = Children.Select(c => c.Duration.HasTimeSpan ? c.Duration.TimeSpan : TimeSpan.Zero)
                 .DefaultIfEmpty(Duration.HasTimeSpan ? Duration.TimeSpan : TimeSpan.Zero).Max();
@@ -44,18 +46,18 @@ namespace System.Windows.Media.Animation
             timer = new Timer(_ => dispatcher.BeginInvoke(() =>
             {
                 if (mine != run) return;
-                foreach (var a in Children.OfType<DoubleAnimation>().Where(a => a.To.HasValue)) Apply(a);
+                foreach (var a in Children.OfType<DoubleAnimation>().Where(a => a.To.HasValue)) Apply(a, a.To.Value);
                 RaiseCompleted();
             }), null, length, Timeout.InfiniteTimeSpan);
         }
 
-        void Apply(DoubleAnimation a)
+        void Apply(DoubleAnimation a, double value)
         {
             var target = a.Target ?? (a.TargetName != null ? Owner?.FindName(a.TargetName) as DependencyObject : null);
             var name = (a.TargetProperty ?? "").Trim('(', ')');
             name = name.Substring(name.LastIndexOf('.') + 1);
             var p = target?.GetType().GetProperty(name);
-            if (p != null && p.CanWrite && p.PropertyType == typeof(double)) p.SetValue(target, a.To.Value);
+            if (p != null && p.CanWrite && p.PropertyType == typeof(double)) p.SetValue(target, value);
         }
 
         public void Stop()

@@ -255,10 +255,10 @@ namespace PhoneHost
             });
         }
 
-        /// <summary>The hardware back key.</summary>
+        /// <summary>The hardware back key; in a launcher, it returns to the app.</summary>
         public void Back()
         {
-            ui.Invoke(() => Frame.BackKey());
+            ui.Invoke(() => { if (!Microsoft.Phone.Tasks.Launcher.Return()) Frame.BackKey(); });
             Wait(300);
         }
 

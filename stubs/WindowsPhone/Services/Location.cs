@@ -1,6 +1,7 @@
 // Stand-in for the phone's location service (System.Device.Location). The phone's place comes from
 // the PHONE_LOCATION setting ("lat,lon", default Beijing); any other value means location is off.
-// Start reports the status and then the position on the UI thread, as the phone does.
+// Start reports the status (Initializing, then Ready) and then the position on the UI thread, as the
+// phone does.
 using System.Globalization;
 using System.Windows;
 
@@ -100,11 +101,17 @@ namespace System.Device.Location
             {
                 if (!started) return;
                 GeoCoordinate place = Place();
-                Status = place == null ? GeoPositionStatus.Disabled : GeoPositionStatus.Ready;
-                if (StatusChanged != null) StatusChanged(this, new GeoPositionStatusChangedEventArgs(Status));
+                if (place != null) Report(GeoPositionStatus.Initializing);
+                Report(place == null ? GeoPositionStatus.Disabled : GeoPositionStatus.Ready);
                 if (place != null && started && PositionChanged != null)
                     PositionChanged(this, new GeoPositionChangedEventArgs<GeoCoordinate>(new GeoPosition<GeoCoordinate>(place)));
             });
+        }
+
+        void Report(GeoPositionStatus status)
+        {
+            Status = status;
+            if (StatusChanged != null) StatusChanged(this, new GeoPositionStatusChangedEventArgs(Status));
         }
 
         public void Stop()

@@ -1,12 +1,14 @@
 // Stand-in for the phone's launchers and choosers (Microsoft.Phone.Tasks). A launcher records what
-// the phone would have opened on the phone's screen log; a chooser does so too and then reports
-// the user's choice through Completed on the UI thread: the camera takes a small picture, the
-// ringtone screen saves the tone.
+// the phone would have opened on the phone's screen log and leaves the app (Deactivated) until the
+// back key returns to it (Activated, its frame focused); a chooser records what it opened and then
+// reports the user's choice through Completed on the UI thread: the camera takes a small picture,
+// the ringtone screen saves the tone.
 using System;
 using System.Device.Location;
 using System.Globalization;
 using System.IO;
 using System.Windows;
+using Microsoft.Phone.Shell;
 using SkiaSharp;
 
 namespace Microsoft.Phone.Tasks
@@ -87,13 +89,35 @@ namespace Microsoft.Phone.Tasks
         }
     }
 
+    /// <summary>The phone away from the app, in a launcher; back returns to the app that opened it.</summary>
+    internal static class Launcher
+    {
+        static Application openedBy;
+
+        internal static void Open(string line)
+        {
+            PhoneScreen.Show(line);
+            openedBy = Application.Current;
+            PhoneApplicationService.Current?.Deactivate();
+        }
+
+        internal static bool Return()
+        {
+            if (openedBy == null || openedBy != Application.Current) return false;
+            openedBy = null;
+            PhoneApplicationService.Current?.Activate();
+            Application.Current.RootVisual?.RaiseGotFocus();
+            return true;
+        }
+    }
+
     public sealed class WebBrowserTask
     {
         public Uri Uri { get; set; }
 
         public void Show()
         {
-            PhoneScreen.Show("WebBrowserTask: " + Uri);
+            Launcher.Open("WebBrowserTask: " + Uri);
         }
     }
 
@@ -110,7 +134,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            PhoneScreen.Show("MarketplaceDetailTask: " + ContentType + " " + ContentIdentifier);
+            Launcher.Open("MarketplaceDetailTask: " + ContentType + " " + ContentIdentifier);
         }
     }
 
@@ -122,7 +146,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            PhoneScreen.Show("PhoneCallTask: " + PhoneNumber + (string.IsNullOrEmpty(DisplayName) ? "" : " (" + DisplayName + ")"));
+            Launcher.Open("PhoneCallTask: " + PhoneNumber + (string.IsNullOrEmpty(DisplayName) ? "" : " (" + DisplayName + ")"));
         }
     }
 
@@ -134,7 +158,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            PhoneScreen.Show("SmsComposeTask: " + To + " " + Body);
+            Launcher.Open("SmsComposeTask: " + To + " " + Body);
         }
     }
 
@@ -148,7 +172,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            PhoneScreen.Show("EmailComposeTask: " + To + " " + Subject + " " + Body);
+            Launcher.Open("EmailComposeTask: " + To + " " + Subject + " " + Body);
         }
     }
 
@@ -175,7 +199,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            PhoneScreen.Show("MediaPlayerLauncher: " + Media);
+            Launcher.Open("MediaPlayerLauncher: " + Media);
         }
     }
 
@@ -187,7 +211,7 @@ namespace Microsoft.Phone.Tasks
 
         public void Show()
         {
-            PhoneScreen.Show("BingMapsTask: " + Center + " zoom " + ZoomLevel.ToString(CultureInfo.InvariantCulture));
+            Launcher.Open("BingMapsTask: " + Center + " zoom " + ZoomLevel.ToString(CultureInfo.InvariantCulture));
         }
     }
 }
