@@ -13,7 +13,6 @@ using System.Windows.Media.Imaging;
 namespace System.Windows.Controls
 {
     public enum Orientation { Vertical, Horizontal }
-    public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
 
     /// <summary>A child list that keeps its owner's tree joined.</summary>
     public class PresentationFrameworkCollection<T> : IList<T>, IList
@@ -113,10 +112,7 @@ namespace System.Windows.Controls
             set { if (child != null) Detach(child); child = value; if (value != null) Attach(value); }
         }
         public Brush Background { get; set; }
-        public Brush BorderBrush { get; set; }
         public Thickness BorderThickness { get; set; }
-        public CornerRadius CornerRadius { get; set; }
-        public Thickness Padding { get; set; }
         internal override IEnumerable<UIElement> VisualChildren { get { if (child != null) yield return child; } }
     }
 
@@ -125,23 +121,13 @@ namespace System.Windows.Controls
         public Type TargetType { get; set; }
     }
 
-    public class DataTemplate : FrameworkTemplate
-    {
-    }
-
     public abstract class Control : FrameworkElement
     {
         public Brush Background { get; set; }
         public Brush Foreground { get; set; }
-        public Brush BorderBrush { get; set; }
         public Thickness BorderThickness { get; set; }
-        public Thickness Padding { get; set; }
         public double FontSize { get; set; } = 20;
         public FontFamily FontFamily { get; set; }
-        public FontWeight FontWeight { get; set; }
-        public HorizontalAlignment HorizontalContentAlignment { get; set; }
-        public VerticalAlignment VerticalContentAlignment { get; set; }
-        public bool IsEnabled { get; set; } = true;
         public ControlTemplate Template { get; set; }
         protected object DefaultStyleKey { get; set; }
 
@@ -217,15 +203,6 @@ namespace System.Windows.Controls
 
     public class HyperlinkButton : ButtonBase
     {
-        public Uri NavigateUri { get; set; }
-        public string TargetName { get; set; }
-
-        protected override void OnClick()
-        {
-            base.OnClick();
-            if (NavigateUri != null && !NavigateUri.IsAbsoluteUri)
-                (Application.Current?.RootVisual as Frame)?.Navigate(NavigateUri);
-        }
     }
 
     public class TextBlock : FrameworkElement
@@ -234,27 +211,13 @@ namespace System.Windows.Controls
         public Brush Foreground { get; set; }
         public double FontSize { get; set; } = 20;
         public FontFamily FontFamily { get; set; }
-        public FontWeight FontWeight { get; set; }
         public TextWrapping TextWrapping { get; set; }
         public TextAlignment TextAlignment { get; set; }
     }
 
-    public class TextChangedEventArgs : RoutedEventArgs
-    {
-    }
-
-    public delegate void TextChangedEventHandler(object sender, TextChangedEventArgs e);
-
     public class TextBox : Control
     {
-        string text = "";
-        public string Text
-        {
-            get { return text; }
-            set { text = value ?? ""; TextChanged?.Invoke(this, new TextChangedEventArgs { OriginalSource = this }); }
-        }
-        public TextWrapping TextWrapping { get; set; }
-        public event TextChangedEventHandler TextChanged;
+        public string Text { get; set; } = "";
     }
 
     public class Image : FrameworkElement
@@ -282,8 +245,6 @@ namespace System.Windows.Controls
     {
         public double VerticalOffset { get; private set; }
         public double HorizontalOffset { get; private set; }
-        public ScrollBarVisibility VerticalScrollBarVisibility { get; set; } = ScrollBarVisibility.Visible;
-        public ScrollBarVisibility HorizontalScrollBarVisibility { get; set; }
         public void ScrollToVerticalOffset(double offset) { VerticalOffset = Math.Max(0, offset); }
         public void ScrollToHorizontalOffset(double offset) { HorizontalOffset = Math.Max(0, offset); }
     }
@@ -312,34 +273,18 @@ namespace System.Windows.Controls
 
 namespace System.Windows.Controls.Primitives
 {
-    public enum ClickMode { Release, Press, Hover }
-
     public abstract class ButtonBase : ContentControl
     {
-        public ClickMode ClickMode { get; set; }
         public event RoutedEventHandler Click;
-        protected virtual void OnClick() { Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
-        internal void PerformClick() { if (IsEnabled) OnClick(); }
+        internal void PerformClick() { Click?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
     }
 
     public abstract class RangeBase : Control
     {
-        public double Minimum { get; set; }
-        public double Maximum { get; set; } = 100;
         public double Value { get; set; }
     }
 
     public class Popup : FrameworkElement
     {
-        UIElement child;
-        public UIElement Child
-        {
-            get { return child; }
-            set { if (child != null) Detach(child); child = value; if (value != null) Attach(value); }
-        }
-        public bool IsOpen { get; set; }
-        public double HorizontalOffset { get; set; }
-        public double VerticalOffset { get; set; }
-        internal override IEnumerable<UIElement> VisualChildren { get { if (child != null && IsOpen) yield return child; } }
     }
 }

@@ -32,8 +32,6 @@ namespace System.Windows
         internal string Name;
         internal Type PropertyType, OwnerType;
         internal PropertyMetadata Metadata;
-        public static readonly object UnsetValue = new object();
-
         public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
         {
             return new DependencyProperty { Name = name, PropertyType = propertyType, OwnerType = ownerType, Metadata = typeMetadata ?? new PropertyMetadata(null) };
@@ -60,8 +58,6 @@ namespace System.Windows
 
         public Dispatcher Dispatcher { get { return Deployment.Current.Dispatcher; } }
 
-        public bool CheckAccess() { return Dispatcher.CheckAccess(); }
-
         public object GetValue(DependencyProperty dp)
         {
             object v;
@@ -75,8 +71,6 @@ namespace System.Windows
             if (dp.Metadata.Changed != null && !Equals(old, value))
                 dp.Metadata.Changed(this, new DependencyPropertyChangedEventArgs { Property = dp, OldValue = old, NewValue = value });
         }
-
-        public void ClearValue(DependencyProperty dp) { values.Remove(dp); }
     }
 
     public enum Visibility { Visible, Collapsed }
@@ -85,19 +79,12 @@ namespace System.Windows
     public enum TextWrapping { NoWrap, Wrap }
     public enum TextAlignment { Center, Left, Right, Justify }
     public enum GridUnitType { Auto, Pixel, Star }
-    public enum FlowDirection { LeftToRight, RightToLeft }
 
     public struct Thickness
     {
         public double Left, Top, Right, Bottom;
         public Thickness(double uniformLength) { Left = Top = Right = Bottom = uniformLength; }
         public Thickness(double left, double top, double right, double bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
-    }
-
-    public struct CornerRadius
-    {
-        public double TopLeft, TopRight, BottomRight, BottomLeft;
-        public CornerRadius(double uniformRadius) { TopLeft = TopRight = BottomRight = BottomLeft = uniformRadius; }
     }
 
     public struct GridLength
@@ -116,29 +103,12 @@ namespace System.Windows
         public Point(double x, double y) { X = x; Y = y; }
     }
 
-    public struct Size
-    {
-        public double Width { get; set; }
-        public double Height { get; set; }
-        public Size(double width, double height) { Width = width; Height = height; }
-    }
-
-    public struct Rect
-    {
-        public double X { get; set; }
-        public double Y { get; set; }
-        public double Width { get; set; }
-        public double Height { get; set; }
-        public Rect(double x, double y, double width, double height) { X = x; Y = y; Width = width; Height = height; }
-    }
-
     public struct Duration
     {
         public TimeSpan TimeSpan { get; private set; }
         public bool HasTimeSpan { get; private set; }
         public Duration(TimeSpan timeSpan) { TimeSpan = timeSpan; HasTimeSpan = true; }
         public static implicit operator Duration(TimeSpan timeSpan) { return new Duration(timeSpan); }
-        public static Duration Automatic { get { return new Duration(); } }
     }
 
     public class RoutedEventArgs : EventArgs
@@ -153,13 +123,6 @@ namespace System.Windows
         public Exception ErrorException { get; internal set; }
     }
 
-    public class SizeChangedEventArgs : RoutedEventArgs
-    {
-        public Size NewSize { get; internal set; }
-    }
-
-    public delegate void SizeChangedEventHandler(object sender, SizeChangedEventArgs e);
-
     public abstract class UIElement : DependencyObject
     {
         Visibility visibility;
@@ -171,16 +134,13 @@ namespace System.Windows
         public double Opacity { get; set; } = 1;
         public Transform RenderTransform { get; set; }
         public Point RenderTransformOrigin { get; set; }
-        public bool IsHitTestVisible { get; set; } = true;
         public Projection Projection { get; set; }
 
         public event EventHandler<GestureEventArgs> Tap, DoubleTap, Hold;
         public event MouseButtonEventHandler MouseLeftButtonDown, MouseLeftButtonUp;
-        public event EventHandler<ManipulationStartedEventArgs> ManipulationStarted;
         public event EventHandler<ManipulationDeltaEventArgs> ManipulationDelta;
         public event EventHandler<ManipulationCompletedEventArgs> ManipulationCompleted;
-        public event RoutedEventHandler GotFocus, LostFocus;
-        public event KeyEventHandler KeyDown;
+        public event RoutedEventHandler GotFocus;
 
         internal void RaiseTap(GestureEventArgs e) { Tap?.Invoke(this, e); }
         internal void RaiseDoubleTap(GestureEventArgs e) { DoubleTap?.Invoke(this, e); }
@@ -189,13 +149,9 @@ namespace System.Windows
         internal void RaiseMouseUp(MouseButtonEventArgs e) { MouseLeftButtonUp?.Invoke(this, e); }
         internal void RaiseManipulation(ManipulationDeltaEventArgs d, ManipulationCompletedEventArgs c)
         {
-            ManipulationStarted?.Invoke(this, new ManipulationStartedEventArgs());
             ManipulationDelta?.Invoke(this, d);
             ManipulationCompleted?.Invoke(this, c);
         }
         internal virtual void RaiseGotFocus() { GotFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this }); }
-        internal void RaiseKeyDown(KeyEventArgs e) { KeyDown?.Invoke(this, e); }
-
-        public void UpdateLayout() { }
     }
 }

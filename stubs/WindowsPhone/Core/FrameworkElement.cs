@@ -20,7 +20,6 @@ namespace System.Windows
         public double Width { get; set; } = double.NaN;
         public double Height { get; set; } = double.NaN;
         public double MinWidth { get; set; }
-        public double MinHeight { get; set; }
         public Thickness Margin { get; set; }
         public HorizontalAlignment HorizontalAlignment { get; set; } = HorizontalAlignment.Stretch;
         public VerticalAlignment VerticalAlignment { get; set; } = VerticalAlignment.Stretch;
@@ -54,7 +53,6 @@ namespace System.Windows
         }
 
         public event RoutedEventHandler Loaded, Unloaded;
-        public event SizeChangedEventHandler SizeChanged;
 
         /// <summary>Names of the XAML this element was loaded from (set on the loaded root).</summary>
         internal Dictionary<string, object> NameScope;
@@ -103,7 +101,6 @@ namespace System.Windows
             {
                 if (!IsLive) return;
                 Loaded?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
-                SizeChanged?.Invoke(this, new SizeChangedEventArgs { OriginalSource = this, NewSize = new Size(ActualWidth, ActualHeight) });
             });
         }
 

@@ -44,13 +44,9 @@ namespace System.Windows.Media
         public Color Color { get; set; }
     }
 
-    public abstract class TileBrush : Brush
+    public class ImageBrush : Brush
     {
         public Stretch Stretch { get; set; } = Stretch.Fill;
-    }
-
-    public class ImageBrush : TileBrush
-    {
         public ImageSource ImageSource { get; set; }
     }
 
@@ -64,22 +60,7 @@ namespace System.Windows.Media
         public string Source { get; private set; }
     }
 
-    public struct FontWeight
-    {
-        internal int Weight;
-    }
-
-    public static class FontWeights
-    {
-        public static FontWeight Normal { get { return new FontWeight { Weight = 400 }; } }
-        public static FontWeight Bold { get { return new FontWeight { Weight = 700 }; } }
-    }
-
-    public abstract class GeneralTransform : DependencyObject
-    {
-    }
-
-    public abstract class Transform : GeneralTransform
+    public abstract class Transform : DependencyObject
     {
     }
 
@@ -133,8 +114,7 @@ namespace System.Windows.Controls
 {
     using System.Windows.Media;
 
-    /// <summary>A plain player: SetSource opens the media and, with AutoPlay, plays it for its
-    /// length (read from its size at 128 kbit/s), then raises MediaEnded.</summary>
+    /// <summary>A plain player: SetSource opens the media and plays it for its length (read from its size at 128 kbit/s), then raises MediaEnded.</summary>
     public class MediaElement : FrameworkElement
     {
         Stream stream;
@@ -143,11 +123,9 @@ namespace System.Windows.Controls
         DateTime started;
         TimeSpan played, length;
 
-        public bool AutoPlay { get; set; } = true;
         public MediaElementState CurrentState { get; private set; }
         public Duration NaturalDuration { get { return new Duration(length); } }
-        public event RoutedEventHandler CurrentStateChanged, MediaOpened, MediaEnded;
-        public event EventHandler<ExceptionRoutedEventArgs> MediaFailed;
+        public event RoutedEventHandler CurrentStateChanged, MediaEnded;
 
         public TimeSpan Position
         {
@@ -173,9 +151,7 @@ namespace System.Windows.Controls
             State(MediaElementState.Opening);
             Dispatcher.BeginInvoke(() =>
             {
-                if (this.stream != stream) return;
-                MediaOpened?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
-                if (AutoPlay) Play(); else State(MediaElementState.Paused);
+                if (this.stream == stream) Play();
             });
         }
 

@@ -1,6 +1,6 @@
 // Stand-in for phone SDK namespaces that the parts name in using directives but take no type from
-// and Silverlight's design-time flag (System.Windows.Ink, System.Windows.Documents, System.Windows.Shapes, System.Json,
-// System.ServiceModel.*, System.Windows.Media.Effects, System.Device, Microsoft.Phone.Net, Microsoft.Phone).
+// (System.Windows.Ink, System.Windows.Documents, System.Windows.Shapes, System.Windows.Media.Effects,
+// System.Json, System.ServiceModel.*), and Silverlight's design-time flag.
 namespace System.Windows.Ink { internal class Namespace { } }
 namespace System.Windows.Documents { internal class Namespace { } }
 namespace System.Windows.Shapes { internal class Namespace { } }

@@ -25,11 +25,6 @@ namespace System.Windows.Input
 
     public delegate void MouseButtonEventHandler(object sender, MouseButtonEventArgs e);
 
-    public class ManipulationStartedEventArgs : RoutedEventArgs
-    {
-        public bool Handled { get; set; }
-    }
-
     public class ManipulationDeltaEventArgs : RoutedEventArgs
     {
         public bool Handled { get; set; }
@@ -39,16 +34,6 @@ namespace System.Windows.Input
     {
         public bool Handled { get; set; }
     }
-
-    public enum Key { None, Enter = 3 }
-
-    public class KeyEventArgs : RoutedEventArgs
-    {
-        public Key Key { get; internal set; }
-        public bool Handled { get; set; }
-    }
-
-    public delegate void KeyEventHandler(object sender, KeyEventArgs e);
 }
 
 namespace System.Windows.Navigation
@@ -76,7 +61,6 @@ namespace System.Windows.Navigation
     }
 
     public delegate void NavigatedEventHandler(object sender, NavigationEventArgs e);
-    public delegate void NavigatingCancelEventHandler(object sender, NavigatingCancelEventArgs e);
     public delegate void NavigationFailedEventHandler(object sender, NavigationFailedEventArgs e);
     public delegate void LoadCompletedEventHandler(object sender, NavigationEventArgs e);
 
@@ -109,10 +93,6 @@ namespace System.Windows.Navigation
         public bool Navigate(Uri source) { return frame.Navigate(source); }
         public void GoBack() { frame.GoBack(); }
         public bool CanGoBack { get { return frame.CanGoBack; } }
-        public Uri CurrentSource { get { return frame.CurrentSource; } }
-        public Uri Source { get { return frame.CurrentSource; } }
-        public IEnumerable<JournalEntry> BackStack { get { return frame.BackStack; } }
-        public JournalEntry RemoveBackEntry() { return frame.RemoveBackEntry(); }
     }
 }
 
@@ -123,10 +103,8 @@ namespace System.Windows.Controls
         public NavigationService NavigationService { get; internal set; }
         public NavigationContext NavigationContext { get; internal set; }
         protected virtual void OnNavigatedTo(NavigationEventArgs e) { }
-        protected virtual void OnNavigatedFrom(NavigationEventArgs e) { }
         protected virtual void OnNavigatingFrom(NavigatingCancelEventArgs e) { }
         internal void NavigatedTo(NavigationEventArgs e) { OnNavigatedTo(e); }
-        internal void NavigatedFrom(NavigationEventArgs e) { OnNavigatedFrom(e); }
         internal void NavigatingFrom(NavigatingCancelEventArgs e) { OnNavigatingFrom(e); }
     }
 }
@@ -164,12 +142,9 @@ namespace Microsoft.Phone.Controls
         public PhoneApplicationFrame() { Last = this; }
 
         public Uri CurrentSource { get; private set; }
-        public Uri Source { get { return CurrentSource; } set { Navigate(value); } }
         public bool CanGoBack { get { return backStack.Count > 0; } }
-        public IEnumerable<JournalEntry> BackStack { get { return backStack.AsEnumerable().Reverse().ToList(); } }
         public event NavigatedEventHandler Navigated;
         public event NavigationFailedEventHandler NavigationFailed;
-        public event NavigatingCancelEventHandler Navigating;
 
         public override bool Navigate(Uri source)
         {
@@ -205,26 +180,16 @@ namespace Microsoft.Phone.Controls
             });
         }
 
-        public JournalEntry RemoveBackEntry()
-        {
-            if (backStack.Count == 0) return null;
-            var e = backStack.Last();
-            backStack.Remove(e);
-            return e;
-        }
-
         bool Leaving(Page page, Uri uri, NavigationMode mode)
         {
             var e = new NavigatingCancelEventArgs { Uri = uri, NavigationMode = mode };
-            Navigating?.Invoke(this, e);
-            if (page != null && !e.Cancel) page.NavigatingFrom(e);
+            page?.NavigatingFrom(e);
             return !e.Cancel;
         }
 
         void Arrive(Page from, Page to, Uri uri, NavigationMode mode)
         {
             var e = new NavigationEventArgs { Uri = uri, Content = to, NavigationMode = mode };
-            from?.NavigatedFrom(e);
             CurrentSource = uri;
             to.NavigationService = new NavigationService(this);
             to.NavigationContext = new NavigationContext(uri);

@@ -13,18 +13,14 @@ namespace Microsoft.Phone.Controls
     public class HubTile : Control
     {
         public string Title { get; set; }
-        public string Message { get; set; }
-        public ImageSource Source { get; set; }
     }
 
     public class PanoramaItem : ContentControl
     {
-        public object Header { get; set; }
     }
 
     public class Panorama : ItemsControl
     {
-        public object Title { get; set; }
         public object DefaultItem { get; set; }
     }
 
@@ -32,24 +28,18 @@ namespace Microsoft.Phone.Controls
     {
     }
 
-    public enum GestureOrientation { Horizontal, Vertical }
-
     public class DragStartedGestureEventArgs : GestureEventArgs
     {
-        public GestureOrientation Direction { get; internal set; }
     }
 
     public class DragDeltaGestureEventArgs : GestureEventArgs
     {
         public double HorizontalChange { get; internal set; }
         public double VerticalChange { get; internal set; }
-        public GestureOrientation Direction { get; internal set; }
     }
 
     public class DragCompletedGestureEventArgs : GestureEventArgs
     {
-        public double HorizontalChange { get; internal set; }
-        public double VerticalChange { get; internal set; }
     }
 
     public class PinchStartedGestureEventArgs : GestureEventArgs
@@ -58,15 +48,11 @@ namespace Microsoft.Phone.Controls
 
     public class PinchGestureEventArgs : GestureEventArgs
     {
-        public double DistanceRatio { get; internal set; }
     }
 
     public class FlickGestureEventArgs : GestureEventArgs
     {
         public double Angle { get; internal set; }
-        public double HorizontalVelocity { get; internal set; }
-        public double VerticalVelocity { get; internal set; }
-        public GestureOrientation Direction { get; internal set; }
     }
 
     public class GestureListener : DependencyObject
@@ -84,26 +70,19 @@ namespace Microsoft.Phone.Controls
         internal void RaiseHold(object s, GestureEventArgs e) { Hold?.Invoke(s, e); }
         internal void RaiseDrag(object s, double dx, double dy)
         {
-            var dir = Math.Abs(dx) >= Math.Abs(dy) ? GestureOrientation.Horizontal : GestureOrientation.Vertical;
-            DragStarted?.Invoke(s, new DragStartedGestureEventArgs { OriginalSource = s, Direction = dir });
-            DragDelta?.Invoke(s, new DragDeltaGestureEventArgs { OriginalSource = s, HorizontalChange = dx, VerticalChange = dy, Direction = dir });
-            DragCompleted?.Invoke(s, new DragCompletedGestureEventArgs { OriginalSource = s, HorizontalChange = dx, VerticalChange = dy });
+            DragStarted?.Invoke(s, new DragStartedGestureEventArgs { OriginalSource = s });
+            DragDelta?.Invoke(s, new DragDeltaGestureEventArgs { OriginalSource = s, HorizontalChange = dx, VerticalChange = dy });
+            DragCompleted?.Invoke(s, new DragCompletedGestureEventArgs { OriginalSource = s });
         }
         internal void RaisePinch(object s)
         {
             PinchStarted?.Invoke(s, new PinchStartedGestureEventArgs { OriginalSource = s });
-            PinchDelta?.Invoke(s, new PinchGestureEventArgs { OriginalSource = s, DistanceRatio = 1.5 });
-            PinchCompleted?.Invoke(s, new PinchGestureEventArgs { OriginalSource = s, DistanceRatio = 1.5 });
+            PinchDelta?.Invoke(s, new PinchGestureEventArgs { OriginalSource = s });
+            PinchCompleted?.Invoke(s, new PinchGestureEventArgs { OriginalSource = s });
         }
         internal void RaiseFlick(object s, double angle)
         {
-            double rad = angle * Math.PI / 180;
-            var e = new FlickGestureEventArgs
-            {
-                OriginalSource = s, Angle = angle, HorizontalVelocity = 1000 * Math.Cos(rad), VerticalVelocity = 1000 * Math.Sin(rad),
-                Direction = Math.Abs(Math.Cos(rad)) >= Math.Abs(Math.Sin(rad)) ? GestureOrientation.Horizontal : GestureOrientation.Vertical
-            };
-            Flick?.Invoke(s, e);
+            Flick?.Invoke(s, new FlickGestureEventArgs { OriginalSource = s, Angle = angle });
         }
     }
 
@@ -133,7 +112,6 @@ namespace Microsoft.Phone.Shell
         public bool IsVisible { get; set; }
         public bool IsIndeterminate { get; set; }
         public string Text { get; set; }
-        public double Value { get; set; }
     }
 
     public static class SystemTray
@@ -162,14 +140,13 @@ namespace Microsoft.Phone.Shell
     {
         public Uri IconUri { get; set; }
         public string Text { get; set; }
-        public bool IsEnabled { get; set; } = true;
         public event EventHandler Click;
-        internal void PerformClick() { if (IsEnabled) Click?.Invoke(this, EventArgs.Empty); }
+        internal void PerformClick() { Click?.Invoke(this, EventArgs.Empty); }
     }
 
     public class LaunchingEventArgs : EventArgs { }
     public class ClosingEventArgs : EventArgs { }
-    public class ActivatedEventArgs : EventArgs { public bool IsApplicationInstancePreserved { get; internal set; } }
+    public class ActivatedEventArgs : EventArgs { }
     public class DeactivatedEventArgs : EventArgs { }
 
     public class PhoneApplicationService
@@ -177,7 +154,6 @@ namespace Microsoft.Phone.Shell
         public PhoneApplicationService() { Current = this; }
         public static PhoneApplicationService Current { get; private set; }
         public IdleDetectionMode UserIdleDetectionMode { get; set; }
-        public IDictionary<string, object> State { get; } = new Dictionary<string, object>();
         public event EventHandler<LaunchingEventArgs> Launching;
         public event EventHandler<ClosingEventArgs> Closing;
         public event EventHandler<ActivatedEventArgs> Activated;
@@ -185,7 +161,7 @@ namespace Microsoft.Phone.Shell
         internal void Launch() { Launching?.Invoke(this, new LaunchingEventArgs()); }
         internal void Close() { Closing?.Invoke(this, new ClosingEventArgs()); }
         internal void Deactivate() { Deactivated?.Invoke(this, new DeactivatedEventArgs()); }
-        internal void Activate() { Activated?.Invoke(this, new ActivatedEventArgs { IsApplicationInstancePreserved = true }); }
+        internal void Activate() { Activated?.Invoke(this, new ActivatedEventArgs()); }
     }
 
     public abstract class ShellTileData

@@ -229,7 +229,6 @@ namespace System.Windows.Markup
                 case Panel p: p.Children.Add((UIElement)child); break;
                 case ItemsControl i: i.Items.Add(child); break;
                 case Border b: b.Child = (UIElement)child; break;
-                case Popup p: p.Child = (UIElement)child; break;
                 case ContentControl c: c.Content = child; break;
                 case UserControl u: u.Content = (UIElement)child; break;
                 case Storyboard s: s.Children.Add((Timeline)child); break;
@@ -279,11 +278,10 @@ namespace System.Windows.Markup
             if (t == typeof(double)) return s == "Auto" ? double.NaN : D(s);
             if (t == typeof(int)) return int.Parse(s, CultureInfo.InvariantCulture);
             if (t == typeof(bool)) return bool.Parse(s);
-            if (t == typeof(Thickness) || t == typeof(CornerRadius))
+            if (t == typeof(Thickness))
             {
                 var n = Ds(s);
-                var th = n.Length == 4 ? new Thickness(n[0], n[1], n[2], n[3]) : n.Length == 2 ? new Thickness(n[0], n[1], n[0], n[1]) : new Thickness(n[0]);
-                return t == typeof(Thickness) ? (object)th : new CornerRadius(n[0]);
+                return n.Length == 4 ? new Thickness(n[0], n[1], n[2], n[3]) : n.Length == 2 ? new Thickness(n[0], n[1], n[0], n[1]) : new Thickness(n[0]);
             }
             if (t == typeof(GridLength))
             {
@@ -299,7 +297,6 @@ namespace System.Windows.Markup
             if (t == typeof(Duration)) return new Duration(TimeSpan.Parse(s, CultureInfo.InvariantCulture));
             if (t == typeof(TimeSpan)) return TimeSpan.Parse(s, CultureInfo.InvariantCulture);
             if (t == typeof(FontFamily)) return new FontFamily(s);
-            if (t == typeof(FontWeight)) return typeof(FontWeights).GetProperty(s).GetValue(null);
             if (t == typeof(PropertyPath)) return new PropertyPath(s);
             throw new InvalidOperationException("No conversion of \"" + s + "\" to " + t);
         }
