@@ -125,12 +125,7 @@ namespace System.Windows
 
     public abstract class UIElement : DependencyObject
     {
-        Visibility visibility;
-        public Visibility Visibility
-        {
-            get { return visibility; }
-            set { visibility = value; }
-        }
+        public Visibility Visibility { get; set; }
         public double Opacity { get; set; } = 1;
         public Transform RenderTransform { get; set; }
         public Point RenderTransformOrigin { get; set; }

@@ -159,11 +159,11 @@ namespace PhoneHost
         /// <summary>The shown element with this name or text (visible ones only).</summary>
         UIElement Find(string target)
         {
-            var page = Frame.Content as FrameworkElement;
-            return Visible(page).FirstOrDefault(e => (e as FrameworkElement)?.Name == target)
-                ?? Visible(page).FirstOrDefault(e => Shown(e) == target)
-                ?? Visible(page).FirstOrDefault(e => e is WebBrowser w && w.Links.Any(l => l.Key == target))
-                ?? Visible(page).FirstOrDefault(e => Shown(e)?.Contains(target) == true)
+            var shown = Visible(Frame.Content as FrameworkElement).ToList();
+            return shown.FirstOrDefault(e => (e as FrameworkElement)?.Name == target)
+                ?? shown.FirstOrDefault(e => Shown(e) == target)
+                ?? shown.FirstOrDefault(e => e is WebBrowser w && w.Links.Any(l => l.Key == target))
+                ?? shown.FirstOrDefault(e => Shown(e)?.Contains(target) == true)
                 ?? throw new ArgumentException("Nothing shown is named or reads \"" + target + "\"");
         }
 

@@ -23,7 +23,7 @@ namespace Microsoft.Phone.Controls
     public sealed class WebBrowser : Control
     {
         internal const string UserAgent = "Mozilla/4.0 (compatible; MSIE 7.0; Windows Phone OS 7.0; Trident/3.1; IEMobile/7.0)";
-        static readonly HttpClient http = new HttpClient();
+        static readonly HttpClient http = new HttpClient { DefaultRequestHeaders = { { "User-Agent", UserAgent } } };
         Engine engine;
         string bodyOnclick, page;
         int navigation;
@@ -43,7 +43,6 @@ namespace Microsoft.Phone.Controls
         {
             int mine = ++navigation;
             var dispatcher = Dispatcher;
-            http.DefaultRequestHeaders.UserAgent.TryParseAdd(UserAgent);
             http.GetStringAsync(uri).ContinueWith(t => dispatcher.BeginInvoke(() =>
             {
                 if (mine != navigation) return;

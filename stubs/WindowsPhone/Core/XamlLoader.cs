@@ -252,8 +252,7 @@ namespace System.Windows.Markup
         {
             var pi = obj.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
             if (pi == null || !pi.CanWrite) throw new InvalidOperationException(obj.GetType() + " has no property " + name);
-            var v = value is string s && pi.PropertyType != typeof(string) ? Convert(s, pi.PropertyType, ctx)
-                : value is string s2 && s2.StartsWith("{") ? Convert(s2, pi.PropertyType, ctx) : value;
+            var v = value is string s ? Convert(s, pi.PropertyType, ctx) : value;
             if (v != Skip) pi.SetValue(obj, v);
         }
 
