@@ -32,7 +32,7 @@ namespace Tests.calnoNo
             Assert.True(Sdk.Wait("banner/show"));
             string first = Sdk.Banner(phone);
             int begun = 0;
-            Sdk.Ui(() =>
+            TestPhone.Ui(() =>
             {
                 var view = (CalnoNoView)phone.CurrentPage.FindName("calnoNoView1");
                 foreach (var name in new[] { "New_AD1", "New_AD2", "New_AD3" })
@@ -81,7 +81,7 @@ namespace Tests.calnoNo
             Assert.True(Sdk.Wait("banner/show"));
             CalnoNoServer.ExpireSessions();
             Sdk.Clock(15);
-            Sdk.Ui(() => RequestController.CalnoNo_NextAD());
+            TestPhone.Ui(() => RequestController.CalnoNo_NextAD());
             Assert.True(Sdk.Wait("banner/show", 2));
             Assert.Equal("online ads banner banner/show ads online ads banner banner/show", Sdk.Seen);
             Assert.Contains("kAErrorServerError", Sdk.Events);

@@ -38,13 +38,11 @@ namespace Tests.calnoNo
 
         public static string[] Events { get { lock (events) return events.ToArray(); } }
 
-        public static void Ui(Action a) { Deployment.Current.Dispatcher.Invoke(a); }
-
         /// <summary>The app on the phone ends (its pages unload) and the SDK's statics start over.</summary>
         public static void Reset(params int[] retry)
         {
             TestPhone.Requests(); // the phone's proxy is set before the SDK's first request
-            Ui(() =>
+            TestPhone.Ui(() =>
             {
                 (Application.Current?.RootVisual as FrameworkElement)?.Leave();
                 // an earlier app whose view still holds the banner ends too
@@ -52,7 +50,7 @@ namespace Tests.calnoNo
                 while (top.Parent is FrameworkElement up) top = up;
                 top.Leave();
             });
-            Ui(() => { });
+            TestPhone.Ui(() => { });
             RequestController.IsOnline = OnlineState.Online_Disabled;
             RequestDataController.AppID = string.Empty;
             RequestDataController.Cookies = string.Empty;
@@ -103,16 +101,12 @@ namespace Tests.calnoNo
         /// <summary>Waits until the ad server has answered count requests for path.</summary>
         public static bool Wait(string path, int count = 1)
         {
-            for (int i = 0; i < 300; i++, Thread.Sleep(50))
-                if (Seen.Split(' ').Count(p => p == path) >= count) return true;
-            return false;
+            return TestPhone.Until(() => Seen.Split(' ').Count(p => p == path) >= count, 15000);
         }
 
         public static bool WaitEvent(string name)
         {
-            for (int i = 0; i < 300; i++, Thread.Sleep(50))
-                if (Events.Contains(name)) return true;
-            return false;
+            return TestPhone.Until(() => Events.Contains(name), 15000);
         }
 
         /// <summary>The ad ID of the last banner fetched.</summary>

@@ -17,6 +17,7 @@ using pridaTo.Common;
 using pridaTo.Model;
 using Servers;
 using Xunit;
+using static Tests.TestPhone;
 
 namespace Tests.pridaTo
 {
@@ -88,20 +89,11 @@ namespace Tests.pridaTo
             return list;
         }
 
-        static T Ui<T>(Func<T> f) { return Deployment.Current.Dispatcher.Invoke(f); }
-
-        static void Ui(Action a) { Deployment.Current.Dispatcher.Invoke(a); }
-
         static PriveVoView View(Phone phone) { return ((PriveVoPage)phone.CurrentPage).priveVoView1; }
 
         static Canvas Canvas(PriveVoView view) { return Ui(() => (Canvas)VisualTreeHelper.GetChild(view, 0)); }
 
-        static bool Until(Func<bool> done, int ms = 6000)
-        {
-            for (var end = DateTime.Now.AddMilliseconds(ms); DateTime.Now < end; Thread.Sleep(50))
-                if (done()) return true;
-            return false;
-        }
+        static bool Until(Func<bool> done, int ms = 6000) { return TestPhone.Until(done, ms); }
 
         [Fact]
         public void ConfigurationIsFetchedFromAHostCachedAndShownAtOnceOnTheNextStart()
