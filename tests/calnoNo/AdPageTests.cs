@@ -1,7 +1,9 @@
 using System;
+using System.IO;
 using System.Linq;
 using Prironor.calnoNo.WindowsPhone.Models;
 using Prironor.calnoNo.WindowsPhone.Tools.JSInterActions;
+using SkiaSharp;
 using Xunit;
 
 namespace Tests.calnoNo
@@ -96,6 +98,28 @@ namespace Tests.calnoNo
             phone.Tap("Save the picture");
             Assert.True(phone.WaitFor("Image #image picture 160x120"));
             Assert.Equal("ViewImage", phone.CurrentPage.GetType().Name);
+            Assert.Contains("> message box: 图片已保存到图片库 -> OK", phone.Screen());
+            using (var saved = SKCodec.Create(SavedPicture("ad.png")))
+            {
+                Assert.Equal(SKEncodedImageFormat.Jpeg, saved.EncodedFormat);
+                Assert.Equal(new SKSizeI(160, 120), saved.Info.Size);
+            }
+        }
+
+        [Fact]
+        public void SavingAPictureThatCannotBeReadSavesNothingAndSaysSo()
+        {
+            var phone = Sdk.Launch();
+            TestPhone.Ui(() => new SaveImgAction().DoAction(null, new JSBody { ADDR = "http://ad.adservice.example/page/res/missing.png" }));
+            string shown = "";
+            Assert.True(TestPhone.Until(() => (shown += phone.Screen()).Contains("> message box: 图片读取失败,未能保存 -> OK"), 10000));
+            Assert.False(File.Exists(SavedPicture("missing.png")));
+        }
+
+        /// <summary>The phone's picture library keeps pictures in a Pictures folder beside the app's isolated storage.</summary>
+        static string SavedPicture(string name)
+        {
+            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Pictures", name);
         }
     }
 }
