@@ -111,8 +111,7 @@ namespace Tests.calnoNo
         {
             var phone = Sdk.Launch();
             TestPhone.Ui(() => new SaveImgAction().DoAction(null, new JSBody { ADDR = "http://ad.adservice.example/page/res/missing.png" }));
-            string shown = "";
-            Assert.True(TestPhone.Until(() => (shown += phone.Screen()).Contains("> message box: 图片读取失败,未能保存 -> OK"), 10000));
+            Assert.True(TestPhone.Until(() => phone.Screen().Contains("> message box: 图片读取失败,未能保存 -> OK"), 10000));
             Assert.False(File.Exists(SavedPicture("missing.png")));
         }
 
