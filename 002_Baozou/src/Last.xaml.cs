@@ -29,10 +29,11 @@ namespace Baozou
         /// </summary>
         private int page;  //返回json 的页数
         /// <summary>
-        /// count is the index of the strip on screen within Completearticles. d also uses it as the
-        /// offset of the next batch in Totalarticles.
+        /// count is the index of the strip on screen within Completearticles. Past its end, count is
+        /// the strip the user is waiting for.
         /// </summary>
         private int count; //当前显示图片的出处
+        private int next; //下一批图片在Totalarticles中的起点
         private List<Article> Totalarticles; //存储所有返回的图像key
         private List<Article> Completearticles; //存储完整的Article
         public Test1()
@@ -45,7 +46,8 @@ namespace Baozou
         }
         private bool isInit = false;
         /// <summary>
-        /// IsDoon becomes true after the first call to d, and no shown code sets it back.
+        /// IsDoon is false while a listing page or a picture of a batch is on its way, and true again
+        /// once its reply arrives.
         /// </summary>
         private bool IsDoon = false;  //判断是否抓图结束，不结束禁止向后抓图
         #region
@@ -59,6 +61,7 @@ namespace Baozou
                 // steps it back by one so the same page is fetched again.
                 var murl = URL(page);
                 page++;
+                IsDoon = false;
                 WebClient Client = new WebClient();
                 Client.DownloadStringAsync(new Uri(murl));
                 Client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(DownloadStringCompleted);
@@ -86,21 +89,25 @@ namespace Baozou
         // 解析json并开始下载图片
         public void DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            
-            // A failed request or bad JSON throws here. The catch still calls d with the articles
-            // already held, so the batching continues.
+            IsDoon = true;
+            // A failed request, bad JSON or a page without articles (the listing has run out) throws
+            // here. The catch steps page back, so the next flick past the end asks for the same page
+            // again, and tells the user.
             try
             {
                 //解析json!解释一下，此处写的复杂是因为官方api中返回的方式不同，暂时没法提炼模式，只好重复写一段。此文件的json是字典中嵌套字典。。。
 
                 Root roots = JsonConvert.DeserializeObject<Root>(e.Result);
+                if (roots.articles.Count == 0) throw new InvalidOperationException("no more articles");
                 // Listings are appended in page order, and Totalarticles only grows.
                 Totalarticles.AddRange(roots.articles);
                 d(Totalarticles);
             }
             catch (Exception) //当取出的图片全部抓完，这里会抛异常
             {
-                d(Totalarticles);
+                page--;
+                TitleProgress.IsVisible = false;
+                MessageBox.Show("没有抓到新的漫画,待会再翻翻看吧");
             }
         }
         /// <summary>
@@ -120,24 +127,24 @@ namespace Baozou
         // 下载图片(每次下载3张)
         public void d(List<Article> ro)
         {
-            // A batch runs only when more than three articles lie past count. For example, with
-            // count=0 and 10 articles, indexes 0..2 download; with count=8 the next page is
-            // requested instead. Entries containing "gif" are skipped, so a batch may add fewer
-            // than three.
-            if ((count +3) < ro.Count) 
+            // A batch runs only when three articles lie past next. For example, with next=0 and 10
+            // articles, indexes 0..2 download; with next=9 the next page is requested instead.
+            // Entries containing "gif" are skipped, so a batch may add fewer than three.
+            if ((next +3) <= ro.Count) 
             {
                 for (int i = 0; i < 3; i++)
                 {
-                    if (!ro[count+i].picture.Contains("gif")) {
-                        DownLoadFile(ro[count+i]);
+                    if (!ro[next+i].picture.Contains("gif")) {
+                        IsDoon = false;
+                        DownLoadFile(ro[next+i]);
                     }
                 }
+                next += 3;
             }
             else
             {
                 DownloadJson();  //读取到决定性的一张时。开始新的一轮抓图
             }
-            IsDoon = true;
             TitleProgress.Text = "抓图成功，走着";
                 
         }
@@ -162,6 +169,7 @@ namespace Baozou
         }
         private void A_Client_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
+            IsDoon = true;
             // A failed or cancelled download is dropped, and that article never reaches
             // Completearticles.
             if (e.Error != null || e.Cancelled)
@@ -186,9 +194,11 @@ namespace Baozou
                 }
                 else
                 {
-                    // The stream is decoded into the bitmap before it is disposed.
-                    r.image.SetSource(_Stream);
-                    _Stream.Dispose();
+                    // The stream is decoded into the bitmap, and disposed even when decoding fails.
+                    using (_Stream)
+                    {
+                        r.image.SetSource(_Stream);
+                    }
                     //保存图片到本地
                     using (IsolatedStorageFile _Storage = IsolatedStorageFile.GetUserStoreForApplication())
                     {
@@ -215,8 +225,10 @@ namespace Baozou
                     // Three downloads run in parallel, so entries here follow completion order,
                     // not listing order.
                     Completearticles.Add(r);//添加到Article集合中，只有当集合名大于等于显示图片声明时，才能点击图片的下一张
-                    // The first picture to finish is shown once, straight away.
+                    // The first picture to finish is shown once, straight away; later, the picture
+                    // the user has flicked ahead to is shown when it arrives.
                     if (!isInit) { UpdateUI(0); isInit = true; }//判断，没有则创建初值
+                    else if (count == Completearticles.Count - 1) { UpdateUI(count); }
                     TitleProgress.IsVisible = false; //指示器，图片没抓完，禁止向前向后翻动
                     TitleProgress.Text = "抓图成功，走着";
                 }
@@ -255,13 +267,13 @@ namespace Baozou
 
                 if (0 < Completearticles.Count)
                 {
-                    // When count is at or past the end, the next picture has not arrived yet.
-                    // UpdateUI then asks d for another batch.
+                    // When count is at the end, the next picture has not arrived yet. While it is on
+                    // its way the flick only says so; if it came to nothing, UpdateUI asks d for
+                    // another batch for the same count.
                     if (count >= Completearticles.Count) //如果大于表示图片还没抓完,争取在下一张显示前抓完！
                     {
                         if ( IsDoon)  //不加这个判断，可能会出现Clompletearticles集合溢出问题
                         {
-                            count++;
                             UpdateUI(count);
                         }
                         else
@@ -326,12 +338,12 @@ namespace Baozou
 
         private void OnDoubleTap(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
         {
-            imgScale.ScaleX = imgScale.ScaleY = 0;
+            imgScale.ScaleX = imgScale.ScaleY = 1;
         }
 
         private void OnHold(object sender, Microsoft.Phone.Controls.GestureEventArgs e)
         {
-            imgScale.ScaleX = imgScale.ScaleY = 0;
+            imgScale.ScaleX = imgScale.ScaleY = 1;
             imgScale.TranslateX = imgScale.TranslateY = 0;
             imgScale.Rotation = 0;
         }

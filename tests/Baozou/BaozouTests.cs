@@ -1,6 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using Baozou;
+using Microsoft.Phone.Controls;
 using PhoneHost;
 using Xunit;
 
@@ -63,6 +66,54 @@ namespace Tests.Baozou
         }
 
         [Fact]
+        public void FlickingThroughTheListingShowsEachPictureOnceAndStopsAtItsEnd()
+        {
+            var phone = OpenLatest();
+            var titles = new List<string> { Title(phone) };
+            // 12 articles on three listing pages, two of them gifs: ten pictures to flick through.
+            for (int i = 0; i < 9; i++)
+            {
+                var last = Title(phone);
+                phone.Flick("image1", 180);
+                Assert.True(TestPhone.Until(() => Title(phone) != last, 5000));
+                titles.Add(Title(phone));
+            }
+            Assert.Equal(10, titles.Distinct().Count());
+            phone.Screen();
+            phone.Flick("image1", 180);
+            phone.Wait(1000);
+            var requests = TestPhone.Requests();
+            var pictures = requests.Where(r => r.Contains("/pictures/")).ToList();
+            Assert.Equal(10, pictures.Count);
+            Assert.Equal(pictures.Count, pictures.Distinct().Count());
+            Assert.Single(requests, r => r.Contains("latest.json?page=4"));
+            Assert.DoesNotContain(requests, r => r.Contains("latest.json?page=5"));
+            Assert.Contains("message box: 没有抓到新的漫画", phone.Screen());
+        }
+
+        [Fact]
+        public void FlicksWhileTheNextPageLoadsStartNothingMoreAndSkipNoPicture()
+        {
+            var phone = OpenLatest();
+            phone.Flick("image1", 180);
+            phone.Flick("image1", 180);
+            TestPhone.Requests();
+            var page = (Test1)phone.CurrentPage;
+            // Past the third picture the next listing page is asked for; a second flick comes before it arrives.
+            TestPhone.Ui(() =>
+            {
+                var listener = GestureService.Find(page.LayoutRoot);
+                listener.RaiseFlick(page.LayoutRoot, 180);
+                listener.RaiseFlick(page.LayoutRoot, 180);
+            });
+            phone.Wait(1000);
+            Assert.Single(TestPhone.Requests(), r => r.Contains("latest.json"));
+            var fourth = Title(phone);
+            phone.Flick("image1", 180);
+            Assert.Equal(new[] { "暴走漫画", "食堂" }, new[] { fourth, Title(phone) }.OrderBy(t => t, StringComparer.Ordinal));
+        }
+
+        [Fact]
         public void PictureGesturesReachTheirHandlers()
         {
             var phone = OpenLatest();
@@ -73,7 +124,11 @@ namespace Tests.Baozou
             phone.Tap("image1");
             Assert.Equal(0, scale.TranslateX);
             phone.DoubleTap("image1");
-            Assert.Equal(0, scale.ScaleX);
+            Assert.Equal(1, scale.ScaleX);
+            phone.Drag("image1", 10, 5);
+            phone.Hold("image1");
+            Assert.Equal(1, scale.ScaleX);
+            Assert.Equal(0, scale.TranslateX);
             phone.Pinch("image1");
             var screen = phone.Screen();
             Assert.Contains("message box: 放", screen);
