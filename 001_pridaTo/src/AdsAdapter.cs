@@ -36,15 +36,14 @@ namespace pridaTo
         /// </summary>
         internal static AdsAdapter GetAdapter(rationsModel model)
         {
-            // Only SmartMad is handled, and this method returns null on every path; the adapter
-            // built by getNetworkAdapter is discarded.
+            // Only SmartMad is handled; every other network gets null.
             PriveVoNetwork network = (PriveVoNetwork)model.type;
             switch (network)
             {
                 case PriveVoNetwork.SmartMad:
                     if (FileExists("SmartMad.Ads.WindowsPhone7"))
                     {
-                        getNetworkAdapter("SmartMadAdapter", model);
+                        return getNetworkAdapter("SmartMadAdapter", model);
                     }
                     else
                         return null;

@@ -102,6 +102,7 @@ namespace pridaTo
             CalnoNoEventHandlers.CalnoNoLoadCompleted -= new EventHandler(CalnoNoEventHandlers_CalnoNoLoadCompleted);
             CalnoNoEventHandlers.CalnoNoClicked -= new EventHandler(CalnoNoEventHandlers_CalnoNoClicked);
             CalnoNoEventHandlers.CalnoNoContentUnloaded -= new EventHandler(CalnoNoEventHandlers_CalnoNoContentUnloaded);
+            airError.Stop();
             isFailure = false;
             adview = null;
         }

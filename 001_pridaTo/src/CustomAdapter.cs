@@ -117,7 +117,7 @@ namespace pridaTo
                         if (adcontent.redirect_url.ToLower().Contains("tel://"))
                         {
                             PhoneCallTask phoneCallTask = new PhoneCallTask();
-                            phoneCallTask.PhoneNumber = adcontent.redirect_url.Replace("tel://", "");
+                            phoneCallTask.PhoneNumber = System.Text.RegularExpressions.Regex.Replace(adcontent.redirect_url, "tel://", "", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
                             phoneCallTask.Show();
                             isShow = true;
                         }
@@ -428,7 +428,8 @@ namespace pridaTo
                     };
                     webb = new WebBrowser();
                     webb.Background = new SolidColorBrush(Colors.Black);
-                    strHTML = "<html><body bgcolor=\"" + c+  "\"><p><font color=\"" + c1 + "\">";
+                    // A color's text is #AARRGGBB; HTML reads #RRGGBB.
+                    strHTML = "<html><body bgcolor=\"" + c.ToString().Remove(1, 2) +  "\"><p><font color=\"" + c1.ToString().Remove(1, 2) + "\">";
                     strHTML += adcontent.ad_text;
                     strHTML += "</font></p></body></html>";
                     webb.NavigateToString(Common.Common.ConvertExtendedASCII(strHTML));
@@ -465,7 +466,7 @@ namespace pridaTo
                     }
                     catch
                     {
-
+                        Error();
                     }
                     break;
                     #endregion

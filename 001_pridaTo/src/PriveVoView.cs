@@ -240,12 +240,13 @@ namespace pridaTo
             try
             {
                 string url = GetRandomUrl();
-                // A cached configuration exists, so its timestamp goes to the server. An answer of
-                // ["empty"] then means the cache is still current and it is kept as is.
+                // A readable cached configuration exists, so its timestamp goes to the server. An
+                // answer of ["empty"] then means the cache is still current and it is kept as is.
                 if (!string.IsNullOrEmpty(OfflineCache))
                 {
                     GetDataModel();
-                    url = url + "&timestamp=" + _DataModel.extra.timestamp;
+                    if (_DataModel != null && _DataModel.extra != null)
+                        url = url + "&timestamp=" + _DataModel.extra.timestamp;
                 }
                 var client = new WebClient();
                 client.DownloadStringAsync(new Uri(url));
@@ -313,7 +314,7 @@ namespace pridaTo
             }
             catch (System.Exception)
             {
-                Responsesuccess();
+                Responsefailure();
             }
         }
 
@@ -614,6 +615,14 @@ namespace pridaTo
         internal void AddControl(UIElement ui)
         {
             _theCanvas.Children.Add(ui);
+        }
+        /// <summary>
+        /// 移除控件
+        /// </summary>
+        /// <param name="ui"></param>
+        internal void RemoveControl(UIElement ui)
+        {
+            _theCanvas.Children.Remove(ui);
         }
         /// <summary>
         /// 广告显示
@@ -1017,14 +1026,13 @@ namespace pridaTo
                 trans.Y = 0;
                 // A fresh transform is used each round so the animation starts from the origin.
                 _theCanvas.RenderTransform = trans;
-                // A transition of 8 or more picks a random slide. Next(3, 6) yields only 3, 4 or
-                // 5.
+                // A transition of 8 or more picks a random slide: 3, 4, 5 or 6.
                 int transitiontype = extra.transition;
                 if (transitiontype == 8 || transitiontype > 8)
                 {
                     Random r = new Random();
                     transitiontype =
-                    r.Next(3, 6);
+                    r.Next(3, 7);
                 }
                 // A transition of 0 builds no storyboard, and AdReplace skips the animation.
                 if (transitiontype != 0)

@@ -64,6 +64,8 @@ namespace pridaTo
                         </html>";
             webb.IsScriptEnabled = true;
             webb.Visibility = Visibility.Collapsed;
+            // The browser navigates only inside the visual tree; ScriptNotify takes it out again.
+            _PriveVoView.AddControl(webb);
             webb.NavigateToString(html);
         }
 
@@ -92,6 +94,7 @@ namespace pridaTo
 
         void webb_ScriptNotify(object sender, NotifyEventArgs e)
         {
+            _PriveVoView.RemoveControl(webb);
             try
             {
                 // Needs a type-35 entry whose key holds numeric PublisherId and AdSpaceId.
@@ -163,7 +166,7 @@ namespace pridaTo
                             this.Link = xele.Element(nameSpace + "action").Attribute("target").Value;
                             // The beacon is optional; without it AdURL stays null and the second
                             // img gets an empty source.
-                            if (xele.Element(nameSpace + "beacons").Element(nameSpace + "beacon") != null)
+                            if (xele.Element(nameSpace + "beacons") != null && xele.Element(nameSpace + "beacons").Element(nameSpace + "beacon") != null)
                                 this.AdURL = xele.Element(nameSpace + "beacons").Element(nameSpace + "beacon").Value;
                             webb = new WebBrowser();
 

@@ -127,6 +127,25 @@ namespace Tests.pridaTo
         }
 
         [Fact]
+        public void AnUnreadableCachedConfigurationIsFetchedAfresh()
+        {
+            Settings[Cache("US")] = "not a configuration";
+            Launch();
+            Assert.True(Until(() => TestPhone.Requests().Any(r => r.Contains("/getinfo.ashx?") && !r.Contains("timestamp"))));
+            Assert.True(Until(() => ((string)Settings[Cache("US")]).Contains("\"timestamp\":\"20130601110000\""), 2000));
+        }
+
+        [Fact]
+        public void ACachedConfigurationWithoutRationsLeavesTheViewRunning()
+        {
+            Settings[Cache("US")] = "{\"extra\":{" + Colors + ",\"timestamp\":\"20130601110000\",\"cycle_time\":30,\"adf\":0}}";
+            var phone = Launch();
+            Assert.True(Until(() => TestPhone.Requests().Any(r => r.Contains("/getinfo.ashx?") && r.Contains("&timestamp=20130601110000"))));
+            phone.Wait(500);
+            Assert.Contains("PriveVoView #priveVoView1", phone.Screen());
+        }
+
+        [Fact]
         public void RotationByWeightTakesTheOtherNetworkAfterTheCycleSlidingItInAtTheShownHeight()
         {
             var phone = Open("\"cycle_time\":2,\"transition\":3,\"adf\":0", Ration("wel1", 48, 50), Ration("rec1", 54, 50));
@@ -182,6 +201,16 @@ namespace Tests.pridaTo
             Assert.Contains(last, received.Single(r => r.StartsWith("blank ")));
         }
 
+        [Fact]
+        public void TheHtmlAdWritesTheConfiguredTextColorAsHtmlReadsIt()
+        {
+            var phone = Open("\"cycle_time\":30,\"adf\":0", Ration("wel1", 48, 100));
+            Assert.True(phone.WaitFor("ad ADSUCCEED"));
+            var browser = Ui(() => Canvas(View(phone)).Children.OfType<Microsoft.Phone.Controls.WebBrowser>().Single());
+            var page = (string)typeof(Microsoft.Phone.Controls.WebBrowser).GetField("page", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(browser);
+            Assert.Contains("<font color=\"#FFFFFF\">", page);
+        }
+
         [Theory]
         [InlineData("cus1", 9, "WebBrowserTask: http://www.example.com/store")]
         [InlineData("cus2", 48, "MarketplaceDetailTask: Applications 5b3c2e7a-0d1f-4c9e-9a61-2f8e4d7c1a00")]
@@ -231,6 +260,28 @@ namespace Tests.pridaTo
             phone.Back();
             Assert.True(phone.WaitFor("PriveVoView #priveVoView1"));
             Assert.True(Until(() => Received().Any(r => r.StartsWith("request ") && r.Contains("nid=calno1")), 2000));
+        }
+
+        [Fact]
+        public void FinishingTheCalnoNoAdapterBeforeItsAdLoadsStopsItsFallbackTimer()
+        {
+            calnoNo.Sdk.Reset();
+            CalnoNoServer.NoFill = true;
+            try
+            {
+                Func<object> adapter = () => typeof(AdsAdapter).GetField("adapter", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                var before = adapter();
+                Open("\"cycle_time\":30,\"adf\":0", Ration("calno1", 57, 100, 1, "\"calnono-example\""));
+                Assert.True(Until(() => adapter() is CalnoNoAdapter && adapter() != before));
+                var fallback = (DispatcherTimer)typeof(CalnoNoAdapter).GetField("airError", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(adapter());
+                Assert.True(Ui(() => fallback.IsEnabled));
+                Ui(() => ((CalnoNoAdapter)adapter()).finish());
+                Assert.False(Ui(() => fallback.IsEnabled));
+            }
+            finally
+            {
+                CalnoNoServer.NoFill = false;
+            }
         }
 
         [Fact]
