@@ -37,10 +37,24 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
         /// </summary>
         string LastJsonString = "";
         /// <summary>
-        /// Set once a downloaded tone has been loaded into the player. Setting refuses to hand the
-        /// cache file to the phone until then.
+        /// Set once the opened row's downloaded tone has been loaded into the player, and cleared
+        /// when a row is opened. Setting refuses to hand the cache file to the phone until then.
         /// </summary>
         bool isDownLoad = false;
+        /// <summary>
+        /// The tone download in progress, cancelled and forgotten when another tap on a row comes
+        /// first, so only the last opened row's tone reaches the cache and the player.
+        /// </summary>
+        WebClient DownWebClient;
+        /// <summary>
+        /// The cache file stream the player reads from. It stays open while the player uses it and
+        /// is closed before the cache file is rewritten or loaded again.
+        /// </summary>
+        IsolatedStorageFileStream CacheStream;
+        /// <summary>
+        /// Set once the position poller runs; one poller serves every later playback.
+        /// </summary>
+        bool isPolling = false;
 
         public Default()
         {
@@ -55,27 +69,39 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                 ControlPanel.Children.Clear();
             }
             // The interface format gets the page number first and the type string second.
-            // TYPESTRING is URL-decoded before it goes into the address.
+            // TYPESTRING is URL-encoded before it goes into the address.
             WebRequest request = WebRequest.Create(
-            string.Format(Helper.InterfaceUrl, CurrentPageIndex.ToString(), HttpUtility.UrlDecode(TYPESTRING)));
+            string.Format(Helper.InterfaceUrl, CurrentPageIndex.ToString(), HttpUtility.UrlEncode(TYPESTRING)));
             request.BeginGetResponse(new AsyncCallback(ResponseCallback), request);
         }
 
         /// <summary>
         /// Runs on a network thread, so databind must send every UI change through the dispatcher.
+        /// A failed request or a reply that is not JSON is reported as a request error.
         /// </summary>
         void ResponseCallback(IAsyncResult result)
         {
             HttpWebRequest request = (HttpWebRequest)result.AsyncState;
 
-            WebResponse response = request.EndGetResponse(result);
-            using (Stream stream = response.GetResponseStream())
+            try
             {
-                using (StreamReader reader = new StreamReader(stream))
+                WebResponse response = request.EndGetResponse(result);
+                using (Stream stream = response.GetResponseStream())
                 {
-                    string strContent = reader.ReadToEnd();
-                    databind(strContent);
+                    using (StreamReader reader = new StreamReader(stream))
+                    {
+                        string strContent = reader.ReadToEnd();
+                        databind(strContent);
+                    }
                 }
+            }
+            catch
+            {
+                Deployment.Current.Dispatcher.BeginInvoke(() =>
+                {
+                    MessageBox.Show("Sorry\n\n数据请求错误,请重试.\n");
+                    MainProgressBar.Visibility = Visibility.Collapsed;
+                });
             }
         }
 
@@ -235,7 +261,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
 
                 TextBlock tb22 = new TextBlock();
                 tb22.Text = "格式:" + format;
-                tb.Width = 150;
+                tb22.Width = 150;
                 tb22.FontSize = 13;
                 tb22.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
                 tb22.Foreground = (SolidColorBrush)Application.Current.Resources["Color3"];
@@ -448,8 +474,8 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
 
         /// <summary>
         /// Tapping the open row's name closes it and stops there. Tapping another row closes the
-        /// previous one, then opens this one and starts its download. Playback is stopped in every
-        /// case.
+        /// previous one, then opens this one and starts its download. Playback and any earlier
+        /// download are stopped in every case.
         /// </summary>
         private void OnClick(object sender, RoutedEventArgs e)
         {
@@ -460,6 +486,8 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                 MediaElement1.Source = null;
                 Thread.Sleep(100);
                 CurrentProgressBar.Value = 0;
+                DownWebClient.CancelAsync();
+                DownWebClient = null;
             }
             catch { }
 
@@ -539,6 +567,8 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                 {
                     sp2.Tag = "1";
                     sp2.Visibility = Visibility.Visible;
+                    // This row's tone is not in the player until its own download completes.
+                    isDownLoad = false;
 
                     // From here on, both download progress and playback position are drawn on this
                     // row's bar.
@@ -546,6 +576,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                     if (Helper.GetNetStates() == "None")
                     {
                         MessageBox.Show("Sorry....        没有找到可用的网络\n请确认WIFI、3G、2G(GPRS)\n至少一项可以使用\n");
+                        LastJsonString = json;
                         return;
                     }
                     //下载文件
@@ -576,6 +607,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
             string fname = "cache.mp3";
 
             WebClient webClient = new WebClient();
+            DownWebClient = webClient;
             webClient.OpenReadAsync(new Uri(url, UriKind.Absolute));
             webClient.DownloadProgressChanged += new DownloadProgressChangedEventHandler((senderm, e) =>
             {
@@ -585,12 +617,16 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
 
             webClient.OpenReadCompleted += new OpenReadCompletedEventHandler((sender, e) =>
             {
-                if (e.Error == null)
+                if (e.Error == null && webClient == DownWebClient)
                 {
                     try
                     {
-                        // The old cache file is removed first, and a failure there is ignored
-                        // because FileMode.Create rewrites the file anyway.
+                        // The player's stream and the old cache file are removed first, and a
+                        // failure there is ignored because FileMode.Create rewrites the file anyway.
+                        if (CacheStream != null)
+                        {
+                            CacheStream.Close();
+                        }
                         if (store.FileExists(fname))
                         {
                             store.DeleteFile(fname);
@@ -610,17 +646,17 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                             {
                                 file.Write(buffer, 0, readCount);
                             }
+                            e.Result.Close();
                             file.Seek(0, System.IO.SeekOrigin.Begin);
                         }
                         //suc play media
                         try
                         {
                             // Reopened for reading only after the writing stream has been
-                            // disposed.
-                            IsolatedStorageFileStream fileStream = store.OpenFile(fname, FileMode.Open, FileAccess.Read);
+                            // disposed, and kept open for the player.
+                            CacheStream = store.OpenFile(fname, FileMode.Open, FileAccess.Read);
 
-                            MediaElement1.SetSource(fileStream);
-                            fileStream.Close();
+                            MediaElement1.SetSource(CacheStream);
                             isDownLoad = true;
                         }
                         catch
@@ -671,7 +707,13 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                 // Captured when playback starts and used as the divisor for the position bar. For
                 // example, 15 s into a 30 s tone gives 15 * 100 / 30 = 50.
                 Duration = MediaElement1.NaturalDuration.TimeSpan.TotalSeconds;
-                // Polls the position every 110 ms and marshals each update to the UI thread.
+                // Polls the position every 110 ms and marshals each update to the UI thread. Started
+                // once; later plays, such as each loop restart, reuse it.
+                if (isPolling)
+                {
+                    return;
+                }
+                isPolling = true;
                 ThreadPool.QueueUserWorkItem(o =>
                 {
                     while (true)
@@ -716,7 +758,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
 
             MainProgressBar.Visibility = Visibility.Visible;
 
-            // The keyword goes into the type string as typed; initData URL-decodes it when
+            // The keyword goes into the type string as typed; initData URL-encodes it when
             // building the address.
             TYPESTRING = "S_" + KeyText.Text.Trim();
             CurrentPageIndex = 1;
@@ -798,8 +840,8 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
 
         private void Setting(object sender, RoutedEventArgs e)
         {
-            // Only checks that some tone has been loaded into the player; the file sent is always
-            // the shared cache.mp3.
+            // Only checks that the opened row's tone has been loaded into the player; the file sent
+            // is always the shared cache.mp3.
             if (!isDownLoad)
             {
                 MessageBox.Show("\n请稍等，数据还未加载完毕。\n");
@@ -862,17 +904,17 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
             if ((MediaElement1.CurrentState != System.Windows.Media.MediaElementState.Playing))
             {
                 MediaElement1.Stop();
-                IsolatedStorageFileStream fileStream = IsolatedStorageFile.GetUserStoreForApplication().OpenFile("cache.mp3", FileMode.Open, FileAccess.Read);
+                CacheStream.Close();
+                CacheStream = IsolatedStorageFile.GetUserStoreForApplication().OpenFile("cache.mp3", FileMode.Open, FileAccess.Read);
 
-                MediaElement1.SetSource(fileStream);
-                fileStream.Close();
+                MediaElement1.SetSource(CacheStream);
             }
         }
 
         /// <summary>
-        /// Adds the "more" footer, named 101010 plus the page number. For example, page 2 gives
-        /// "101012" with its bar named "pbar101012". The previous page's footer is removed first,
-        /// so only one footer is ever in the list.
+        /// Adds the "more" footer, named 101010 plus the page number, while pages remain. For
+        /// example, page 2 gives "101012" with its bar named "pbar101012". The previous page's
+        /// footer is removed first, so at most one footer is ever in the list.
         /// </summary>
         private void CreateFootMore()
         {
@@ -907,7 +949,10 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
 
             sp.Children.Add(btnm);
 
-            ControlPanel.Children.Add(sp);
+            if (CurrentPageIndex < TotalPageCount)
+            {
+                ControlPanel.Children.Add(sp);
+            }
 
         }
 

@@ -1,7 +1,9 @@
+using System.Collections.Generic;
 using System.IO;
 using System.IO.IsolatedStorage;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Windows.Media;
 using Microsoft.Phone.Net.NetworkInformation;
 using PhoneHost;
 using ShouJiLingShengKu_Client_ChaoLiu;
@@ -100,7 +102,7 @@ namespace Tests.Ringtone
         }
 
         [Fact]
-        public void SearchMatchesNameOrSingerAndAnswersEmptyUnmatchedAndBadKeywords()
+        public void SearchMatchesNameOrSingerAndAnswersEmptyAndUnmatchedKeywords()
         {
             var phone = Start();
             phone.Tap("搜索");
@@ -121,9 +123,12 @@ namespace Tests.Ringtone
             var screen = Shows(phone, "没有搜索结果");
             Assert.Contains("message box: 对不起......  没有搜索结果", screen);
             Assert.Empty(Rows(screen));
-            phone.Type("KeyText", "+");
+            // The keyword is sent whole: spaces and '&' are part of it, not the end of the query.
+            phone.Type("KeyText", "小胖 & 猫");
             phone.Tap("搜索");
-            Assert.Contains("message box: Sorry  数据请求错误,请重试.", Shows(phone, "数据请求错误"));
+            screen = Shows(phone, "没有搜索结果");
+            Assert.Contains("message box: 对不起......  没有搜索结果", screen);
+            Assert.Empty(Rows(screen));
             phone.Type("KeyText", "");
             phone.Tap("搜索");
             Assert.Contains("message box: 请输入关键字", phone.Screen());
@@ -152,6 +157,46 @@ namespace Tests.Ringtone
             Assert.Contains("MediaElement #MediaElement1 Closed", screen);
             Relist(phone, "分类3", "森林溪水");
             Assert.Contains("人气:" + (shown + 1), phone.Screen());
+        }
+
+        [Fact]
+        public void OpeningAnotherRowBeforeADownloadEndsLoadsOnlyThatRowsTone()
+        {
+            var phone = Start();
+            var page = (Default)phone.CurrentPage;
+            var loaded = new List<long>();
+            TestPhone.Ui(() => page.MediaElement1.CurrentStateChanged += (s, e) =>
+            {
+                if (page.MediaElement1.CurrentState == MediaElementState.Opening)
+                    using (var store = IsolatedStorageFile.GetUserStoreForApplication())
+                    using (var file = store.OpenFile("cache.mp3", FileMode.Open, FileAccess.Read))
+                        loaded.Add(file.Length);
+            });
+            TestPhone.Ui(() => { phone.Tap("海浪声"); phone.Tap("八音盒"); });
+            Assert.True(phone.WaitFor("MediaElement #MediaElement1 Playing"));
+            phone.Wait(300);
+            Assert.Equal(new long[] { 4032 }, loaded);
+            Leave(phone);
+        }
+
+        [Fact]
+        public void AFailedListReplySaysSoAndTheAppCarriesOn()
+        {
+            var phone = Start();
+            string url = Helper.InterfaceUrl;
+            Helper.InterfaceUrl = "http://ringtone.example/gone.ashx?page={0}&type={1}";
+            try
+            {
+                phone.Tap("分类3");
+                var screen = Shows(phone, "数据请求错误");
+                Assert.Contains("message box: Sorry  数据请求错误,请重试.", screen);
+                Assert.Contains("ProgressBar #MainProgressBar value 0 (busy) [collapsed]", phone.Screen());
+            }
+            finally
+            {
+                Helper.InterfaceUrl = url;
+            }
+            Relist(phone, "分类3", "海浪声");
         }
 
         [Fact]
@@ -218,11 +263,16 @@ namespace Tests.Ringtone
             var screen = phone.Screen();
             Assert.Contains("> SaveRingtoneTask: 雨夜钢琴.mp3 isostore:/cache.mp3", screen);
             Assert.Contains("> message box: 铃声保存成功！", screen);
+            // Another row's set waits for that row's own download, not the tone already loaded.
+            TestPhone.Ui(() => { phone.Tap("八音盒"); phone.Tap("imgs/i13.png"); });
+            screen = phone.Screen();
+            Assert.Contains("message box: 请稍等，数据还未加载完毕。", screen);
+            Assert.DoesNotContain("SaveRingtoneTask", screen);
             Leave(phone);
         }
 
         [Fact]
-        public void MoreAddsPagesBelowMovesTheFooterAndStopsPastTheLastPage()
+        public void MoreAddsPagesBelowMovesTheFooterAndDropsItOnTheLastPage()
         {
             var phone = Start();
             phone.Tap("更多");
@@ -233,16 +283,16 @@ namespace Tests.Ringtone
             Assert.DoesNotContain("#101011", screen);
             Assert.Matches("#777777720 \\[collapsed\\]\\s+StackPanel\\s+StackPanel #101012", screen);
             phone.Tap("更多");
-            Assert.True(phone.WaitFor("#101013"));
+            Assert.True(phone.WaitFor("心跳"));
             phone.Wait(50);
-            Assert.Equal(25, Rows(phone.Screen()).Length);
-            phone.Tap("更多");
-            screen = Shows(phone, "没有搜索结果");
-            Assert.Contains("没有搜索结果", screen);
+            screen = phone.Screen();
             Assert.Equal(25, Rows(screen).Length);
+            Assert.DoesNotContain("#10101", screen);
+            Assert.DoesNotContain("更多", screen);
             var requests = TestPhone.Requests();
-            foreach (var page in new[] { 2, 3, 4 })
+            foreach (var page in new[] { 2, 3 })
                 Assert.Contains(requests, r => r.Contains("/list.ashx?page=" + page + "&type=-1 -> 200"));
+            Assert.DoesNotContain(requests, r => r.Contains("/list.ashx?page=4"));
         }
 
         [Fact]
