@@ -33,6 +33,9 @@ namespace Servers
         /// <summary>Counts per "<request>:<ad id>", e.g. "ads:1001", "banner/show:1001", "ad/show:1001" (clicks), "ad/finish:1001".</summary>
         public static readonly ConcurrentDictionary<string, int> Counts = new ConcurrentDictionary<string, int>();
 
+        /// <summary>The data of the last "online" request, as read.</summary>
+        public static JsonNode LastOnline;
+
         public static void Map(WebApplication app)
         {
             app.MapPost("/rest/{*request}", async (HttpContext ctx, string request) =>
@@ -157,6 +160,7 @@ namespace Servers
         // resource version is not the current one, the current resource list
         static JsonObject Online(HttpContext ctx, JsonNode data, string session)
         {
+            LastOnline = data;
             string code = (string)data["AI"];
             if (string.IsNullOrEmpty(code) || string.IsNullOrEmpty((string)data["SID"]))
             {

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
 using Prironor.calnoNo.WindowsPhone.Models;
 using Prironor.calnoNo.WindowsPhone.Tools.JSInterActions;
 using SkiaSharp;
@@ -30,6 +32,27 @@ namespace Tests.calnoNo
             Assert.True(phone.WaitFor("calnoNo example"));
             Assert.Equal("online ads banner banner/show ad ad/show ad ad/finish ad", Sdk.Seen);
             Assert.Equal(new[] { "received", "loaded", "clicked", "unloaded", "unloaded" }, Sdk.Events);
+        }
+
+        [Fact]
+        public void AdPageOpenedWithoutAnAdAddressGoesBackWithoutFailing()
+        {
+            var phone = Sdk.Launch();
+            Exception failure = null;
+            EventHandler<ApplicationUnhandledExceptionEventArgs> caught = (s, e) => failure = e.ExceptionObject;
+            Application.Current.UnhandledException += caught;
+            try
+            {
+                ConstDataController.CurrentADUri = string.Empty;
+                TestPhone.Ui(() => ((Frame)Application.Current.RootVisual).Navigate(new Uri("/Prironor.calnoNo.WindowsPhone;component/Views/ADView.xaml?ADID=", UriKind.Relative)));
+                Assert.True(phone.WaitFor("calnoNo example"));
+                phone.Wait(300);
+                Assert.Null(failure);
+            }
+            finally
+            {
+                Application.Current.UnhandledException -= caught;
+            }
         }
 
         [Fact]

@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Microsoft.Phone.Net.NetworkInformation;
+using Prironor.calnoNo.WindowsPhone.Models;
 using Prironor.calnoNo.WindowsPhone.Tools;
 using Prironor.calnoNo.WindowsPhone.Views;
 using Servers;
@@ -122,6 +126,75 @@ namespace Tests.calnoNo
             Assert.Equal(new[] { "exit" }, Sdk.Events);
             RequestController.ReTryOnline("failed");
             Assert.Equal(new[] { "exit", "exit" }, Sdk.Events);
+        }
+
+        [Fact]
+        public void OnlineRequestCarriesThePlatformTypeItIsGiven()
+        {
+            Sdk.Launch();
+            Assert.True(Sdk.Wait("online"));
+            Assert.Equal("MA", (string)CalnoNoServer.LastOnline["MA"]);
+        }
+
+        [Fact]
+        public void BannerThatFailsToLoadIsNotReportedWhenTheNextAdLoads()
+        {
+            var phone = Sdk.Launch();
+            Assert.True(Sdk.Wait("banner/show"));
+            // an ad whose banner page the server does not have
+            string reply = "{\"STEP\":\"2\",\"CF\":\"1\",\"MSG\":\"ok\",\"HN\":\"http://ad.adservice.example/page/\",\"IDL\":[{\"ID\":\"1009\",\"BU\":\"banner?id=1009\",\"AA\":{\"ADDR\":\"ad?id=1009\"}}]}";
+            TestPhone.Ui(() => typeof(RequestController).GetMethod("GetAdListComplate", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { reply }));
+            Assert.True(Sdk.Wait("banner", 2));
+            phone.Wait(300);
+
+            Sdk.Clock(15);
+            TestPhone.Ui(() => RequestController.CalnoNo_NextAD());
+            Assert.True(Sdk.Wait("banner/show", 2));
+            phone.Wait(500);
+            Assert.Equal("online ads banner banner/show banner ads banner banner/show", Sdk.Seen);
+            Assert.Equal(new[] { "received", "loaded", "received", "received", "loaded" }, Sdk.Events);
+        }
+
+        [Fact]
+        public void StartingAgainBeforeGoingOnlineSendsOneRegistrationPerRetry()
+        {
+            var phone = Sdk.Launch("no-such-app", 1, 1, 1);
+            Assert.True(Sdk.WaitEvent("exit"));
+            TestPhone.Ui(() => RequestController.WorkFlowStart());
+            Assert.True(Sdk.Wait("online", 2));
+            TestPhone.Ui(() => RequestController.ReTryOnline("failed"));
+            Assert.True(Sdk.Wait("online", 3));
+            phone.Wait(1000);
+            Assert.Equal("online online online", Sdk.Seen);
+        }
+
+        [Fact]
+        public void PageShownAgainAfterTheRetriesAreSpentGoesOnlineAndEndsAgain()
+        {
+            var phone = Sdk.Launch("no-such-app", 1);
+            Assert.True(Sdk.WaitEvent("exit"));
+            TestPhone.Ui(() => ((Frame)Application.Current.RootVisual).Navigate(new Uri("/CalnoNoPage.xaml", UriKind.Relative)));
+            Assert.True(Sdk.Wait("online", 2));
+            phone.Wait(300);
+            Assert.Contains("calnoNo example", phone.Screen());
+            Assert.DoesNotContain("CalnoNoView", phone.Screen());
+            Assert.Equal(new[] { "exit", "kAErrorInvalidRequest", "exit", "kAErrorInvalidRequest" }, Sdk.Events);
+        }
+
+        [Fact]
+        public void PostedFormValuesReachTheServerAsWritten()
+        {
+            Sdk.Reset();
+            string data = null;
+            while (data == null || !data.Contains("-"))
+                EnDnManger.Entry("{\"AI\":\"calnono-example\",\"SID\":\"form\"}", (text, action, uri) => data = text, null, "online");
+            data = data.Replace('-', '+').Replace('_', '/'); // the same text in plain base64, which the server reads too
+            string reply = null;
+            var client = new MtRequestClient(new Dictionary<string, object> { { "data", data } });
+            client.DownloadStringCompleted += (s, e) => { if (e.Error != null) reply = e.Error.Message; else EnDnManger.Dntry(e.Result, r => reply = r); };
+            client.DownloadStringAsync(new Uri(ConstDataController.BaseUri, "online"));
+            Assert.True(TestPhone.Until(() => reply != null, 10000));
+            Assert.Contains("\"CF\":\"1\"", reply);
         }
     }
 }

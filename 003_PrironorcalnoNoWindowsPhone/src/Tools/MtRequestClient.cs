@@ -40,7 +40,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         public MtRequestClient(IDictionary<string, object> parameters)
         {
             foreach (KeyValuePair<string, object> parameter in parameters)
-                _postData.Append(string.Format("{0}={1}&", parameter.Key, parameter.Value));
+                _postData.Append(string.Format("{0}={1}&", HttpUtility.UrlEncode(parameter.Key), HttpUtility.UrlEncode(Convert.ToString(parameter.Value))));
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         public void SetData(object[] _objData)
         {
             _postData.Clear();
-            _postData.AppendFormat("{0}={1}", _objData[0], _objData[1]);
+            _postData.AppendFormat("{0}={1}", HttpUtility.UrlEncode(Convert.ToString(_objData[0])), HttpUtility.UrlEncode(Convert.ToString(_objData[1])));
         }
 
         /// <summary>
@@ -100,14 +100,26 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         private void RequestReady(IAsyncResult asyncResult)
         {
             HttpWebRequest request = asyncResult.AsyncState as HttpWebRequest;
-            using (Stream stream = request.EndGetRequestStream(asyncResult))
-            using (StreamWriter writer = new StreamWriter(stream))
+            try
             {
-                writer.Write(_postData.ToString());
-                writer.Flush();
-            }
+                using (Stream stream = request.EndGetRequestStream(asyncResult))
+                using (StreamWriter writer = new StreamWriter(stream))
+                {
+                    writer.Write(_postData.ToString());
+                    writer.Flush();
+                }
 
-            request.BeginGetResponse(ResponseReady, request);
+                request.BeginGetResponse(ResponseReady, request);
+            }
+            catch
+            {
+                if (_DownloadStringCompleted != null)
+                {
+                    Deployment.Current.Dispatcher.BeginInvoke(() =>
+                        _DownloadStringCompleted.Invoke(null, new DownloadStringCompletedEventArgs(new System.Exception("Error sending HTTP web request.")))
+                    );
+                }
+            }
         }
 
         /// <summary>

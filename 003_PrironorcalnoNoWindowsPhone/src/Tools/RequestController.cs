@@ -90,12 +90,16 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
             }
 
             // 上线失败的重试计时器.
+            ReTryOnlineTimer.Tick -= new EventHandler(ReTryOnlineTimer_Tick);
             ReTryOnlineTimer.Tick += new EventHandler(ReTryOnlineTimer_Tick);
             // The timer is configured here but not started; only ReTryOnline starts it. Dropping
             // the 1-second head means retries wait 30, 60, 90 and 120 seconds, and the fifth
             // failure exits.
-            ReTryOnlineTimer.Interval = TimeSpan.FromSeconds(ReTryInterval[0]);
-            ReTryInterval.RemoveAt(0);
+            if (ReTryInterval.Count > 0)
+            {
+                ReTryOnlineTimer.Interval = TimeSpan.FromSeconds(ReTryInterval[0]);
+                ReTryInterval.RemoveAt(0);
+            }
         }
 
         /// <summary>
@@ -414,6 +418,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                             {
                                 // 去掉本次事件注册.
                                 ConstDataController.WBBanner.NavigationFailed -= _tempFailed;
+                                ConstDataController.WBBanner.LoadCompleted -= _tempLoadHandler;
                                 // A failed navigation also ends the request, but it hides the
                                 // banner and sends no display report.
                                 RequestCompleted = true;

@@ -45,6 +45,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
                 {
                     if (NavigationService.CanGoBack)
                         NavigationService.GoBack();
+                    return;
                 }
                 ConstDataController.WBADView.LoadCompleted += new LoadCompletedEventHandler((_, __) => 
                 {

@@ -77,8 +77,8 @@ namespace Prironor.calnoNo.WindowsPhone.Models.RequestDataObjects
                                 string _AS,
                                 string _SW, string _SH, string _AN, string _AV, string _D, string _SM, string _O, string _SY, string _V, string _PN)
         {
-            // MA and AS are set here from fixed sources rather than from the matching arguments.
-            AI = _AI; SID = _SID; SV = _SV; SA = _SA; FV = _FV; CA = _CA; MA = ""; PAN = _PAN;
+            // AS is set here from a fixed source rather than from the matching argument.
+            AI = _AI; SID = _SID; SV = _SV; SA = _SA; FV = _FV; CA = _CA; MA = _MA; PAN = _PAN;
             AS = DeviceDataController.AppProductID;
             SW = _SW; SH = _SH; AN = _AN; AV = _AV; D = _D; SM = _SM; O = _O; SY = _SY; V = _V; PN = _PN;
 
