@@ -21,6 +21,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
         bool ISFirst = true;
         Uri currentUri = null;
         bool ShowCompleted = false;
+        bool Unloading = false;
 
         public ADView()
         {
@@ -189,6 +190,9 @@ namespace Prironor.calnoNo.WindowsPhone.Views
 
         private void ADUnloadedAnimation()
         {
+            if (Unloading)
+                return;
+            Unloading = true;
             if (ShowCompleted)
             {
                 RequestADShowFinished finReq = new RequestADShowFinished(CurrentADID);

@@ -48,6 +48,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
         private EventHandler<ResourceEventArgs> _tempResource = null;
         private LoadCompletedEventHandler _tempLoadHandler = null;
         private EventHandler<NotifyEventArgs> _tempScriptHandler = null;
+        private EventHandler _tempExit = null;
         private int SBFlag = 0;
 
         [Category("Prironor.CalnoNo"), Description("广告刷新间隔,自动刷新模式下有效")]
@@ -187,7 +188,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
                 }
             };
 
-            RequestController.SDKExit += (exitSender, exitArgs) =>
+            RequestController.SDKExit += _tempExit = (exitSender, exitArgs) =>
             {
                 if (ISCurrent())
                 {
@@ -197,7 +198,8 @@ namespace Prironor.calnoNo.WindowsPhone.Views
                         _ADTimer.Stop();
                     }
                     Visibility = Visibility.Collapsed;
-                    (Parent as Panel).Children.Remove(this);
+                    if (Parent is Panel)
+                        (Parent as Panel).Children.Remove(this);
                 }
                 LogTools.Log("calnoNo 已退出");
             };
@@ -258,6 +260,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
                 _ADTimer.Stop();
             }
             RequestController.ResourceComplated -= _tempResource;
+            RequestController.SDKExit -= _tempExit;
             ConstDataController.WBBanner.LoadCompleted -= _tempLoadHandler;
             ConstDataController.WBBanner.ScriptNotify -= _tempScriptHandler;
             BannerHost.Children.Remove(ConstDataController.WBBanner);

@@ -35,9 +35,9 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
                     }
                     JSInterActionManager.accelerometer.CurrentValueChanged += (object sender, SensorReadingEventArgs<AccelerometerReading> _e) =>
                     {
-                        returnValue = "[{\"x\":\"" + _e.SensorReading.Acceleration.X * 10f / 10f +
-                                        "\",\"y\":\"" + _e.SensorReading.Acceleration.Y * 10f / 10f +
-                                        "\",\"z\":\"" + _e.SensorReading.Acceleration.Z * 10f / 10f +
+                        returnValue = "[{\"x\":\"" + Math.Round(_e.SensorReading.Acceleration.X * 10f) / 10f +
+                                        "\",\"y\":\"" + Math.Round(_e.SensorReading.Acceleration.Y * 10f) / 10f +
+                                        "\",\"z\":\"" + Math.Round(_e.SensorReading.Acceleration.Z * 10f) / 10f +
                                         "\"}]";
 
                         browser.Dispatcher.BeginInvoke(() =>

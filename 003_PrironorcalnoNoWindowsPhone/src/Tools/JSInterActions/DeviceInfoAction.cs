@@ -11,7 +11,8 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
     {
         public override void DoAction(WebBrowser browser, JSBodyBase jsBodyBase, string callBackID = "")
         {
-            string[] _cArr = RequestDataController.Cookies.Substring(RequestDataController.Cookies.LastIndexOf("req=") + 4).Split(';');
+            int _index = RequestDataController.Cookies.LastIndexOf("req=");
+            string[] _cArr = _index < 0 ? new string[] { string.Empty } : RequestDataController.Cookies.Substring(_index + 4).Split(';');
 
             string _cookieID = _cArr[0];
             string _content =
