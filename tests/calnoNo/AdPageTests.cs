@@ -38,6 +38,7 @@ namespace Tests.calnoNo
         public void AdPageOpenedWithoutAnAdAddressGoesBackWithoutFailing()
         {
             var phone = Sdk.Launch();
+            Assert.True(Sdk.Wait("banner/show"));
             Exception failure = null;
             EventHandler<ApplicationUnhandledExceptionEventArgs> caught = (s, e) => failure = e.ExceptionObject;
             Application.Current.UnhandledException += caught;

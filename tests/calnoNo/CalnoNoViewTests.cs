@@ -27,6 +27,7 @@ namespace Tests.calnoNo
             Assert.Equal("online ads banner banner/show", Sdk.Seen);
             Assert.Contains(Sdk.Banner(phone), new[] { "Fresh coffee, half price today", "New racing game, free trial" });
             Assert.Equal(new[] { "received", "loaded" }, Sdk.Events);
+            Assert.Equal("MA", (string)CalnoNoServer.LastOnline["MA"]); // the platform type the online request is given
         }
 
         [Fact]
@@ -126,14 +127,6 @@ namespace Tests.calnoNo
             Assert.Equal(new[] { "exit" }, Sdk.Events);
             RequestController.ReTryOnline("failed");
             Assert.Equal(new[] { "exit", "exit" }, Sdk.Events);
-        }
-
-        [Fact]
-        public void OnlineRequestCarriesThePlatformTypeItIsGiven()
-        {
-            Sdk.Launch();
-            Assert.True(Sdk.Wait("online"));
-            Assert.Equal("MA", (string)CalnoNoServer.LastOnline["MA"]);
         }
 
         [Fact]
