@@ -46,10 +46,10 @@ namespace Baozou
         }
         private bool isInit = false;
         /// <summary>
-        /// IsDoon is false while a listing page or a picture of a batch is on its way, and true again
+        /// IsDone is false while a listing page or a picture of a batch is on its way, and true again
         /// once its reply arrives.
         /// </summary>
-        private bool IsDoon = false;  //判断是否抓图结束，不结束禁止向后抓图
+        private bool IsDone = false;  //判断是否抓图结束，不结束禁止向后抓图
         #region
 
         // 下载json
@@ -61,7 +61,7 @@ namespace Baozou
                 // steps it back by one so the same page is fetched again.
                 var murl = URL(page);
                 page++;
-                IsDoon = false;
+                IsDone = false;
                 WebClient Client = new WebClient();
                 Client.DownloadStringAsync(new Uri(murl));
                 Client.DownloadStringCompleted += new DownloadStringCompletedEventHandler(DownloadStringCompleted);
@@ -89,7 +89,7 @@ namespace Baozou
         // 解析json并开始下载图片
         public void DownloadStringCompleted(object sender, DownloadStringCompletedEventArgs e)
         {
-            IsDoon = true;
+            IsDone = true;
             // A failed request, bad JSON or a page without articles (the listing has run out) throws
             // here. The catch steps page back, so the next flick past the end asks for the same page
             // again, and tells the user.
@@ -101,7 +101,7 @@ namespace Baozou
                 if (roots.articles.Count == 0) throw new InvalidOperationException("no more articles");
                 // Listings are appended in page order, and Totalarticles only grows.
                 Totalarticles.AddRange(roots.articles);
-                d(Totalarticles);
+                DownloadPictures(Totalarticles);
             }
             catch (Exception) //当取出的图片全部抓完，这里会抛异常
             {
@@ -125,18 +125,18 @@ namespace Baozou
             }
         }
         // 下载图片(每次下载3张)
-        public void d(List<Article> ro)
+        public void DownloadPictures(List<Article> articles)
         {
             // A batch runs only when three articles lie past next. For example, with next=0 and 10
             // articles, indexes 0..2 download; with next=9 the next page is requested instead.
             // Entries containing "gif" are skipped, so a batch may add fewer than three.
-            if ((next +3) <= ro.Count) 
+            if ((next +3) <= articles.Count) 
             {
                 for (int i = 0; i < 3; i++)
                 {
-                    if (!ro[next+i].picture.Contains("gif")) {
-                        IsDoon = false;
-                        DownLoadFile(ro[next+i]);
+                    if (!articles[next+i].picture.Contains("gif")) {
+                        IsDone = false;
+                        DownLoadFile(articles[next+i]);
                     }
                 }
                 next += 3;
@@ -169,7 +169,7 @@ namespace Baozou
         }
         private void A_Client_OpenReadCompleted(object sender, OpenReadCompletedEventArgs e)
         {
-            IsDoon = true;
+            IsDone = true;
             // A failed or cancelled download is dropped, and that article never reaches
             // Completearticles.
             if (e.Error != null || e.Cancelled)
@@ -268,11 +268,11 @@ namespace Baozou
                 if (0 < Completearticles.Count)
                 {
                     // When count is at the end, the next picture has not arrived yet. While it is on
-                    // its way the flick only says so; if it came to nothing, UpdateUI asks d for
+                    // its way the flick only says so; if it came to nothing, UpdateUI asks DownloadPictures for
                     // another batch for the same count.
                     if (count >= Completearticles.Count) //如果大于表示图片还没抓完,争取在下一张显示前抓完！
                     {
-                        if ( IsDoon)  //不加这个判断，可能会出现Clompletearticles集合溢出问题
+                        if ( IsDone)  //不加这个判断，可能会出现Clompletearticles集合溢出问题
                         {
                             UpdateUI(count);
                         }
@@ -322,7 +322,7 @@ namespace Baozou
             if (count >= Completearticles.Count) 
             {//第一次下载：因为是异步下载，要判断i是否大于1否则会造成溢出.从完整的Completearticles集合中取Article，已经是最后一个的下一张，请求json，并更新文本。
                 TitleProgress.Text = "等我一会，我去抓两张图";
-                d(Totalarticles);              
+                DownloadPictures(Totalarticles);              
             }
             else
             {  //调用绑定UI代理
