@@ -1,4 +1,3 @@
-#define DEBUG
 using System.Diagnostics;
 using System.Resources;
 using System.Windows;

@@ -1,4 +1,3 @@
-#define DEBUG
 using System;
 using System.Linq;
 using System.Windows;
@@ -29,7 +28,7 @@ namespace Baozou
         /// <summary>
         /// 建桌面磁贴
         /// </summary>
-        void BuildShellTitle()
+        void BuildShellTile()
         {
             var defaultTile = ShellTile.ActiveTiles.FirstOrDefault(x => x.NavigationUri.ToString().Contains("SecondaryTile=最新"));
             if (defaultTile == null)
