@@ -825,10 +825,10 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
             }
             if (json.Contains("｜"))
             {
-                string[] josnlist = json.Split('｜');
-                for (int i = 0; i < josnlist.Length; i++)
+                string[] jsonList = json.Split('｜');
+                for (int i = 0; i < jsonList.Length; i++)
                 {
-                    CreateControlPanel(josnlist[i]);
+                    CreateControlPanel(jsonList[i]);
                 }
             }
             else
