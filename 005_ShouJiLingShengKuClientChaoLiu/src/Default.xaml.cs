@@ -387,20 +387,20 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                 button.Click += new RoutedEventHandler(Favite_OnClick);
                 itemLayoutTwo.Children.Add(button);
 
-                Button button1111 = new Button();
-                button1111.Tag = json;
-                button1111.Width = 211;
-                button1111.Height = 53;
+                Button settingButton = new Button();
+                settingButton.Tag = json;
+                settingButton.Width = 211;
+                settingButton.Height = 53;
                 imb = new ImageBrush();
                 imb.Stretch = Stretch.None;
                 bi = new BitmapImage(new Uri("imgs/i13.png", UriKind.Relative));
                 bi.CreateOptions = BitmapCreateOptions.IgnoreImageCache;
 
                 imb.ImageSource = bi;
-                button1111.Background = imb;
-                button1111.Style = (Style)Application.Current.Resources["NoBorderButton"];
-                button1111.Click += new RoutedEventHandler(Setting);
-                itemLayoutTwo.Children.Add(button1111);
+                settingButton.Background = imb;
+                settingButton.Style = (Style)Application.Current.Resources["NoBorderButton"];
+                settingButton.Click += new RoutedEventHandler(Setting);
+                itemLayoutTwo.Children.Add(settingButton);
 
                 itemLayout.Children.Add(itemLayoutTwo);
 
