@@ -368,7 +368,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                     imb1.ImageSource = bi1;
                     button1.Background = imb1;
                     button1.Style = (Style)Application.Current.Resources["NoBorderButton"];
-                    button1.Click += new RoutedEventHandler(DeleteFavite_OnClick);
+                    button1.Click += new RoutedEventHandler(DeleteFavorite_OnClick);
                     itemLayoutTwo.Children.Add(button1);
                 }
 
@@ -384,7 +384,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                 imb.ImageSource = bi;
                 button.Background = imb;
                 button.Style = (Style)Application.Current.Resources["NoBorderButton"];
-                button.Click += new RoutedEventHandler(Favite_OnClick);
+                button.Click += new RoutedEventHandler(Favorite_OnClick);
                 itemLayoutTwo.Children.Add(button);
 
                 Button settingButton = new Button();
@@ -419,7 +419,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
         /// through Button_Click. Playback is stopped first because the row being removed may own
         /// CurrentProgressBar.
         /// </summary>
-        private void DeleteFavite_OnClick(object sender, RoutedEventArgs e)
+        private void DeleteFavorite_OnClick(object sender, RoutedEventArgs e)
         {
             Button button = (Button)sender;
             string tag = button.Tag.ToString();
@@ -439,12 +439,12 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                 }
                 catch { }
 
-                Helper.DeleteMyFavite(tag);
+                Helper.DeleteMyFavorite(tag);
                 Button_Click(sender, e);
             }
 
         }
-        private void Favite_OnClick(object sender, RoutedEventArgs e)
+        private void Favorite_OnClick(object sender, RoutedEventArgs e)
         {
             if (TYPESTRING == "0")
             {
@@ -460,7 +460,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                 // The favourites file holds raw records joined by the full-width '｜', with the
                 // newest first. For example, file "A" plus new record "B" becomes "B｜A". This
                 // check does not look for the same record already in the file.
-                if (Helper.WriteMyFavite(Helper.ReadFile() == "" ? button.Tag.ToString() : button.Tag.ToString() + "｜" + Helper.ReadFile()))
+                if (Helper.WriteMyFavorite(Helper.ReadFile() == "" ? button.Tag.ToString() : button.Tag.ToString() + "｜" + Helper.ReadFile()))
                     MessageBox.Show("收藏成功\n\n点击右上角\"心\"可查看收藏列表哦.");
                 else
                     MessageBox.Show("收藏错误,请重试");

@@ -25,7 +25,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
         /// <summary>
         /// Raw tone records joined by the full-width '｜', newest first.
         /// </summary>
-        const string FaviteFile = "MyFavite.txt";
+        const string FavoriteFile = "MyFavite.txt";
 
         /// <summary>
         /// The name of the phone's current connection type, "None" when there is no network.
@@ -50,11 +50,11 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
             {
                 using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    if (!store.FileExists(FaviteFile))
+                    if (!store.FileExists(FavoriteFile))
                     {
                         return "";
                     }
-                    using (StreamReader reader = new StreamReader(store.OpenFile(FaviteFile, FileMode.Open, FileAccess.Read)))
+                    using (StreamReader reader = new StreamReader(store.OpenFile(FavoriteFile, FileMode.Open, FileAccess.Read)))
                     {
                         return reader.ReadToEnd();
                     }
@@ -69,13 +69,13 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
         /// <summary>
         /// Replaces the whole favourites file with the given text.
         /// </summary>
-        public static bool WriteMyFavite(string content)
+        public static bool WriteMyFavorite(string content)
         {
             try
             {
                 using (IsolatedStorageFile store = IsolatedStorageFile.GetUserStoreForApplication())
                 {
-                    using (StreamWriter writer = new StreamWriter(store.OpenFile(FaviteFile, FileMode.Create, FileAccess.Write)))
+                    using (StreamWriter writer = new StreamWriter(store.OpenFile(FavoriteFile, FileMode.Create, FileAccess.Write)))
                     {
                         writer.Write(content);
                     }
@@ -91,14 +91,14 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
         /// <summary>
         /// Removes the first stored record equal to the given one and keeps the rest in order.
         /// </summary>
-        public static bool DeleteMyFavite(string tag)
+        public static bool DeleteMyFavorite(string tag)
         {
             List<string> list = new List<string>(ReadFile().Split('｜'));
             if (!list.Remove(tag))
             {
                 return false;
             }
-            return WriteMyFavite(string.Join("｜", list.ToArray()));
+            return WriteMyFavorite(string.Join("｜", list.ToArray()));
         }
 
         /// <summary>

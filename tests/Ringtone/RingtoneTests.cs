@@ -234,9 +234,9 @@ namespace Tests.Ringtone
         public void DeletingAFavouriteRemovesOneEqualRecordAndKeepsTheOrder()
         {
             Favourites("A｜B｜A");
-            Assert.True(Helper.DeleteMyFavite("A"));
+            Assert.True(Helper.DeleteMyFavorite("A"));
             Assert.Equal("B｜A", Favourites());
-            Assert.False(Helper.DeleteMyFavite("C"));
+            Assert.False(Helper.DeleteMyFavorite("C"));
             Assert.Equal("B｜A", Favourites());
         }
 
