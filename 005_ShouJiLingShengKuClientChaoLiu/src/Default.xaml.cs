@@ -416,7 +416,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
 
         /// <summary>
         /// Removes the stored record matching this button's Tag, then rebuilds the favourites list
-        /// through Button_Click. Playback is stopped first because the row being removed may own
+        /// through FavoriteList_Click. Playback is stopped first because the row being removed may own
         /// CurrentProgressBar.
         /// </summary>
         private void DeleteFavorite_OnClick(object sender, RoutedEventArgs e)
@@ -440,7 +440,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                 catch { }
 
                 Helper.DeleteMyFavorite(tag);
-                Button_Click(sender, e);
+                FavoriteList_Click(sender, e);
             }
 
         }
@@ -795,7 +795,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
         /// Shows the favourites list from the local file, with no network request. Records are
         /// split on the full-width '｜', and the list is drawn in file order, newest first.
         /// </summary>
-        private void Button_Click(object sender, RoutedEventArgs e)
+        private void FavoriteList_Click(object sender, RoutedEventArgs e)
         {
             TYPESTRING = "0";
             CurrentPageIndex = 1;
