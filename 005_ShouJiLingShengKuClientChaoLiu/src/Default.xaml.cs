@@ -169,7 +169,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
 
         }
 
-        private void Btn3_Click(object sender, RoutedEventArgs e)
+        private void Category_Click(object sender, RoutedEventArgs e)
         {
             if (Helper.GetNetStates() == "None")
             {
