@@ -409,7 +409,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
@@ -467,7 +467,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
 
         }
@@ -881,7 +881,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
         }
 
