@@ -901,7 +901,7 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                     MessageBox.Show("铃声无法保存！");
                     break;
             }
-            if ((MediaElement1.CurrentState != System.Windows.Media.MediaElementState.Playing))
+            if (MediaElement1.CurrentState != System.Windows.Media.MediaElementState.Playing)
             {
                 MediaElement1.Stop();
                 CacheStream.Close();
