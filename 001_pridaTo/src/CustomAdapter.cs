@@ -222,20 +222,20 @@ namespace pridaTo
 
         private void GetAdResponseCustom()
         {
-            strrequestUrl = string.Format(PriveVoConfig.urlCustom, _PriveVoView.AppID, _ration.nid, PriveVoConfig.Vertion, PriveVoConfig.Client, PriveVoConfig.tempCountry, ((int)_PriveVoView.AdType).ToString());
+            strrequestUrl = string.Format(PriveVoConfig.urlCustom, _PriveVoView.AppID, _ration.nid, PriveVoConfig.Version, PriveVoConfig.Client, PriveVoConfig.tempCountry, ((int)_PriveVoView.AdType).ToString());
             GetAdResponseAsync();
         }
 
 
         private void GetAdResponseRecommend()
         {
-            strrequestUrl = string.Format(PriveVoConfig.urlRecommend, _PriveVoView.AppID, _ration.nid, DeviceInformation.GetDeviceID, PriveVoConfig.Client, ((int)_PriveVoView.AdType).ToString(), PriveVoConfig.Vertion, PriveVoConfig.tempCountry, PriveVoConfig.NetWorkType);
+            strrequestUrl = string.Format(PriveVoConfig.urlRecommend, _PriveVoView.AppID, _ration.nid, DeviceInformation.GetDeviceID, PriveVoConfig.Client, ((int)_PriveVoView.AdType).ToString(), PriveVoConfig.Version, PriveVoConfig.tempCountry, PriveVoConfig.NetWorkType);
             GetAdResponseAsync();
         }
 
         private void GetAdResponsePremium()
         {
-            strrequestUrl = string.Format(PriveVoConfig.urlPremium, _PriveVoView.AppID, _ration.nid, DeviceInformation.GetDeviceID, PriveVoConfig.Client, ((int)_PriveVoView.AdType).ToString(), PriveVoConfig.Vertion, PriveVoConfig.tempCountry, PriveVoConfig.NetWorkType);
+            strrequestUrl = string.Format(PriveVoConfig.urlPremium, _PriveVoView.AppID, _ration.nid, DeviceInformation.GetDeviceID, PriveVoConfig.Client, ((int)_PriveVoView.AdType).ToString(), PriveVoConfig.Version, PriveVoConfig.tempCountry, PriveVoConfig.NetWorkType);
             GetAdResponseAsync();
         }
 

@@ -225,7 +225,7 @@ namespace pridaTo
             int rIndex =
                 r.Next(0, arr.Length - 1);
             string url = string.Format(PriveVoConfig.urlConfig, arr[rIndex],
-                AppID, PriveVoConfig.Vertion, "1024", PriveVoConfig.Client, PriveVoConfig.Country);
+                AppID, PriveVoConfig.Version, "1024", PriveVoConfig.Client, PriveVoConfig.Country);
             // Drops the chosen host and its trailing comma from the pending list. Once the list is
             // empty, Responsefailure falls back to the bundled offline file instead of retrying.
             com = com.Replace(arr[rIndex] + ",", "");
@@ -904,7 +904,7 @@ namespace pridaTo
                 }
                 else
                 {
-                    url = string.Format(PriveVoConfig.urlClick, AppID, PriveVoConfig.Vertion, ration.nid, ration.type, DeviceInformation.GetDeviceID, PriveVoConfig.Client, ((int)AdType).ToString(),
+                    url = string.Format(PriveVoConfig.urlClick, AppID, PriveVoConfig.Version, ration.nid, ration.type, DeviceInformation.GetDeviceID, PriveVoConfig.Client, ((int)AdType).ToString(),
                 PriveVoConfig.tempCountry) + "&random=" + DateTime.Now.Ticks.ToString();
                 }
                 MyDebug.WriteLine("Click on the ads");
@@ -987,7 +987,7 @@ namespace pridaTo
                 // never reset.
                 if (!IsAudiance)
                 {
-                    string impression = string.Format(PriveVoConfig.urlAudiance, AppID, DeviceInformation.GetDeviceID, PriveVoConfig.SDKVertion,
+                    string impression = string.Format(PriveVoConfig.urlAudiance, AppID, DeviceInformation.GetDeviceID, PriveVoConfig.SDKVersion,
                PriveVoConfig.UserVersion + "", PriveVoConfig.NetWorkType, HttpUtility.UrlEncode(NetWorkInformation.MobileOperator),
                 HttpUtility.UrlEncode(DeviceInformation.Manufacturer), HttpUtility.UrlEncode(DeviceInformation.Name), AdsManager.ActualWidth + "x" + AdsManager.ActualHeight, "", "",
                 DeviceInformation.TotalMemory, PriveVoConfig.Country.ToLower(), PriveVoConfig.Province + "," + PriveVoConfig.City, PriveVoConfig.Longitude + "," + PriveVoConfig.Latitude);

@@ -220,11 +220,11 @@ namespace pridaTo.Common
         /// <summary>
         /// 应用版本号
         /// </summary>
-        internal static string Vertion = "293";
+        internal static string Version = "293";
         /// <summary>
         /// SDK版本号
         /// </summary>
-        internal static string SDKVertion = "1.3.0";
+        internal static string SDKVersion = "1.3.0";
         /// <summary>
         /// 加载广告渠道
         /// </summary>
