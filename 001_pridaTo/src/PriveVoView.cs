@@ -45,7 +45,7 @@ namespace pridaTo
         private bool IsInitial = false;
         private bool IsGetInfoSuccess = true;
         private bool IsClickStatus = false;
-        private bool IsAudiance = false;
+        private bool IsAudience = false;
         private int type = 0;
         internal string exclick = null;
         internal string nid = null;
@@ -306,7 +306,7 @@ namespace pridaTo
                     // When location is enabled, the audience report waits for the location lookup
                     // so it can carry the region and coordinates.
                     if (!extra.location_on)
-                        AdAudiance();
+                        AdAudience();
                 }
                 // Set even when the configuration has no rations, so Responsefailure will not
                 // start host retries after this point.
@@ -378,7 +378,7 @@ namespace pridaTo
                         IsOffLineFile = true;
                         SetTimer();
                         if (!extra.location_on)
-                            AdAudiance();
+                            AdAudience();
                     }
 
                 }
@@ -759,7 +759,7 @@ namespace pridaTo
         {
             if (watcher.Status == GeoPositionStatus.Ready && !IsLocation_on)
             {
-                AdAudiance();
+                AdAudience();
             }
             // Set on any status change, including failures, so a lookup that never resolves still
             // unblocks GetDataModel and the audience report.
@@ -857,9 +857,9 @@ namespace pridaTo
                 }
 
             }
-            // Runs even when the lookup failed. The one-time guard in AdAudiance stops duplicates.
+            // Runs even when the lookup failed. The one-time guard in AdAudience stops duplicates.
             if (IsLocation_on)
-                AdAudiance();
+                AdAudience();
         }
         #endregion
 
@@ -979,26 +979,26 @@ namespace pridaTo
         /// <summary>
         /// 主动发起视觉接口请求
         /// </summary>
-        private void AdAudiance()
+        private void AdAudience()
         {
             try
             {
                 // The audience report is sent at most once per control instance, since the flag is
                 // never reset.
-                if (!IsAudiance)
+                if (!IsAudience)
                 {
-                    string impression = string.Format(PriveVoConfig.urlAudiance, AppID, DeviceInformation.GetDeviceID, PriveVoConfig.SDKVersion,
+                    string impression = string.Format(PriveVoConfig.urlAudience, AppID, DeviceInformation.GetDeviceID, PriveVoConfig.SDKVersion,
                PriveVoConfig.UserVersion + "", PriveVoConfig.NetWorkType, HttpUtility.UrlEncode(NetWorkInformation.MobileOperator),
                 HttpUtility.UrlEncode(DeviceInformation.Manufacturer), HttpUtility.UrlEncode(DeviceInformation.Name), AdsManager.ActualWidth + "x" + AdsManager.ActualHeight, "", "",
                 DeviceInformation.TotalMemory, PriveVoConfig.Country.ToLower(), PriveVoConfig.Province + "," + PriveVoConfig.City, PriveVoConfig.Longitude + "," + PriveVoConfig.Latitude);
                     var web = new WebClient();
                     web.DownloadStringAsync(new Uri(impression));
-                    IsAudiance = true;
+                    IsAudience = true;
                 }
             }
             catch (System.Exception)
             {
-                AdAudiance();
+                AdAudience();
             }
         }
 

@@ -167,7 +167,7 @@ namespace pridaTo.Common
         /// <summary>
         /// Audiance地址
         /// </summary>
-        internal static string urlAudiance = "http://cfg."+address+".example/Audiance.ashx?aid={0}&uid={1}&vr={2}&uv={3}&nt={4}&mn={5}&os={6}&dn={7}&si={8}&cc={9}&cm={10}&ra={11}&cn={12}&lc={13}&ll={14}";
+        internal static string urlAudience = "http://cfg."+address+".example/Audiance.ashx?aid={0}&uid={1}&vr={2}&uv={3}&nt={4}&mn={5}&os={6}&dn={7}&si={8}&cc={9}&cm={10}&ra={11}&cn={12}&lc={13}&ll={14}";
 
         /// <summary>
         /// 自定义广告地址
