@@ -37,7 +37,7 @@ namespace pridaTo
         private List<rationsModel> priorityrations;
         private rationsModel ration;
         private rationsModel pervration;
-        private GoogleGpsReslut _GoogleGpsReslut;
+        private GoogleGpsResult _GoogleGpsResult;
         private GeoCoordinateWatcher watcher;
         private int Seconds = 0;
         private bool IsOffLineFile = false;
@@ -804,11 +804,11 @@ namespace pridaTo
                 if (e.Result != null)
                 {
                     string json = e.Result.Replace("\n", "").Trim();
-                    _GoogleGpsReslut = new GoogleGpsReslut();
-                    _GoogleGpsReslut = Common.Common.GetJsonToModel<GoogleGpsReslut>(json);
-                    if (_GoogleGpsReslut.status == "OK")
+                    _GoogleGpsResult = new GoogleGpsResult();
+                    _GoogleGpsResult = Common.Common.GetJsonToModel<GoogleGpsResult>(json);
+                    if (_GoogleGpsResult.status == "OK")
                     {
-                        foreach (resultsModel info in _GoogleGpsReslut.results)
+                        foreach (resultsModel info in _GoogleGpsResult.results)
                         {
                             // Only a result whose first type is locality is read for province,
                             // city and country.

@@ -5,7 +5,7 @@ namespace pridaTo.Model
     /// <summary>
     /// google返回
     /// </summary>
-    public class GoogleGpsReslut
+    public class GoogleGpsResult
     {
         /// <summary>
         /// 坐标
