@@ -36,7 +36,7 @@ namespace pridaTo
         private List<rationsModel> rations;
         private List<rationsModel> priorityrations;
         private rationsModel ration;
-        private rationsModel pervration;
+        private rationsModel prevration;
         private GoogleGpsResult _GoogleGpsResult;
         private GeoCoordinateWatcher watcher;
         private int Seconds = 0;
@@ -574,7 +574,7 @@ namespace pridaTo
         {
             try
             {
-                pervration = model;
+                prevration = model;
                 // blanknum receives the count of rations that returned nothing. CallsNetWorks
                 // compares it with the ration count.
                 ration = AdsManager.PriorityRefresh(rations, out blanknum);
@@ -605,7 +605,7 @@ namespace pridaTo
             {
                 // An empty fill is reported only when every ration has come back blank after a
                 // prior attempt. Otherwise another try follows in 2 seconds.
-                if (pervration != null && rations.Count == blanknum) AdBlank(); else SettimerInterval(2, true);
+                if (prevration != null && rations.Count == blanknum) AdBlank(); else SettimerInterval(2, true);
             }
         }
         /// <summary>
@@ -958,8 +958,8 @@ namespace pridaTo
                 if (nid != null && (type == 48 || type == 54 || type == 45))
                     mNid = nid;
                 else
-                    mNid = pervration.nid;
-                string impression = string.Format(PriveVoConfig.urlNull, AppID, mNid, pervration.type, DeviceInformation.GetDeviceID, PriveVoConfig.Client,
+                    mNid = prevration.nid;
+                string impression = string.Format(PriveVoConfig.urlNull, AppID, mNid, prevration.type, DeviceInformation.GetDeviceID, PriveVoConfig.Client,
                 ((int)AdType).ToString(), PriveVoConfig.tempCountry) + "&random=" + DateTime.Now.Ticks.ToString();
                 var web = new WebClient();
                 web.DownloadStringAsync(new Uri(impression));
