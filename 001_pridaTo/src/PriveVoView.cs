@@ -777,16 +777,16 @@ namespace pridaTo
         {
             GeoPosition<GeoCoordinate> position = e.Position;
             double nLatitude = 35.05148;
-            double nLongtitude = 114.51181;
+            double nLongitude = 114.51181;
             // An unknown fix leaves both the config and the lookup untouched. The default
             // coordinates are never sent.
             if (!position.Location.IsUnknown)
             {
                 nLatitude = position.Location.Latitude;
-                nLongtitude = position.Location.Longitude;
+                nLongitude = position.Location.Longitude;
                 PriveVoConfig.Latitude = nLatitude.ToString();
-                PriveVoConfig.Longitude = nLongtitude.ToString();
-                string url = string.Format(PriveVoConfig.url, nLatitude.ToString(), nLongtitude.ToString());
+                PriveVoConfig.Longitude = nLongitude.ToString();
+                string url = string.Format(PriveVoConfig.url, nLatitude.ToString(), nLongitude.ToString());
                 var client = new WebClient();
                 client.DownloadStringAsync(new Uri(url));
                 client.DownloadStringCompleted -= Location_DownloadStringCompleted;
