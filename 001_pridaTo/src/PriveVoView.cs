@@ -52,7 +52,7 @@ namespace pridaTo
         internal string uri = "";
         internal string getinfo = null;
         private string com;
-        private DateTime datetemp;
+        private DateTime clickTime;
         internal static extraModel extra;
         private Storyboard sb;
         private DoubleAnimation remove;
@@ -686,10 +686,10 @@ namespace pridaTo
                 {
                     // For example, with a 30-second cycle and a return after 12 seconds, the timer
                     // is set to 18 seconds. After more than 30 seconds, the ad refreshes at once.
-                    var span = DateTime.Now - datetemp;
+                    var span = DateTime.Now - clickTime;
                     if (span.TotalSeconds > Seconds)
                     {
-                        datetemp = DateTime.Now;
+                        clickTime = DateTime.Now;
                         NetworkRefresh();
                     }
                     else
@@ -893,7 +893,7 @@ namespace pridaTo
                 // time left.
                 StopTimer();
                 IsClickStatus = true;
-                datetemp = DateTime.Now;
+                clickTime = DateTime.Now;
                 // Custom networks report clicks to the exclick URL supplied by their adapter. Some
                 // also require a hash header built from the request fields.
                 if (Common.Common.CustomNetWork(type))
