@@ -95,7 +95,6 @@ namespace pridaTo
         private static void OnAdTypeChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             MyDebug.WriteLine("OnAdTypeChanged");
-            ADTypes adType = (ADTypes)args.NewValue;
         }
         /// <summary>
         /// AppID
