@@ -13,7 +13,7 @@ namespace pridaTo.Common
         static string _Country = null;
         static string _Province = null;
         static string _City = null;
-        static string _language = null;
+        static string _region = null;
         static string _Latitude = null;
         static string _Longitude = null;
         static string _UserVersion = null;
@@ -29,8 +29,8 @@ namespace pridaTo.Common
 
                 if (_Country == null)
                 {
-                    if (Language == "CN")
-                        _Country = Language;
+                    if (Region == "CN")
+                        _Country = Region;
                     else
                         _Country = "US";
                 }
@@ -63,15 +63,15 @@ namespace pridaTo.Common
                 _City = value;
             }
         }
-        internal static string Language
+        internal static string Region
         {
             get
             {
-                if (_language == null)
+                if (_region == null)
                 {
-                    _language = System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName;
+                    _region = System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName;
                 }
-                return _language;
+                return _region;
             }
 
         }
