@@ -785,7 +785,7 @@ namespace pridaTo
                 nLongitude = position.Location.Longitude;
                 PriveVoConfig.Latitude = nLatitude.ToString();
                 PriveVoConfig.Longitude = nLongitude.ToString();
-                string url = string.Format(PriveVoConfig.url, nLatitude.ToString(), nLongitude.ToString());
+                string url = string.Format(PriveVoConfig.urlGeocode, nLatitude.ToString(), nLongitude.ToString());
                 var client = new WebClient();
                 client.DownloadStringAsync(new Uri(url));
                 client.DownloadStringCompleted -= Location_DownloadStringCompleted;

@@ -212,7 +212,7 @@ namespace pridaTo.Common
         /// <summary>
         /// 地图
         /// </summary>
-        internal static string url = "http://maps.google.com/maps/api/geocode/json?latlng={0},{1}&sensor=false&language=zh-cn";
+        internal static string urlGeocode = "http://maps.google.com/maps/api/geocode/json?latlng={0},{1}&sensor=false&language=zh-cn";
         /// <summary>
         /// 广告网盟透明度
         /// </summary>
