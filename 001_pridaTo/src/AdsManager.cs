@@ -14,7 +14,7 @@ namespace pridaTo
     class AdsManager
     {
         List<rationsModel> priorityrations = new List<rationsModel>();
-        int improveWeight = 0;//之前广告位总和
+        int usedWeight = 0;//之前广告位总和
         int blanknum = 0;//轮训次数
         bool isadf = false;//优先加载网络标记
 
@@ -35,16 +35,16 @@ namespace pridaTo
             blanknum = isadf ? blanknum : 0;
             isadf = false;
             // A cycle resets once the used weights reach 100 or every ration has been used.
-            if (this.improveWeight == 100 || this.priorityrations.Count == rations.Count)//重置数据
+            if (this.usedWeight == 100 || this.priorityrations.Count == rations.Count)//重置数据
             {
-                this.improveWeight = 0;
+                this.usedWeight = 0;
                 this.priorityrations = new List<rationsModel>();
             }
 
             Random sd = new Random();
             // Draws from the weight left over; e.g. with 30 used, Next(1, 70) returns 1 to 69.
             // Next's upper bound is exclusive, so the last point is never drawn.
-            int weight = sd.Next(1, 100 - this.improveWeight);
+            int weight = sd.Next(1, 100 - this.usedWeight);
             int count = 0;
             
             foreach (rationsModel x in rations)
@@ -60,7 +60,7 @@ namespace pridaTo
                     {
                         if (x.type == (int)PriveVoNetwork.CustomAd)
                             return GetCustomAD(ref rations);
-                        this.improveWeight += x.weight;
+                        this.usedWeight += x.weight;
                         this.priorityrations.Add(x);
                         // Moving the picked ration to the end lowers its place in the next scan.
                         rations.Remove(x);//将该资源刷新到末尾
@@ -98,7 +98,7 @@ namespace pridaTo
                             blank = blanknum;
                             return GetCustomAD(ref rations);
                         }
-                        this.improveWeight += x.weight;
+                        this.usedWeight += x.weight;
                         this.priorityrations.Add(x);
                         blanknum++;
                         blank = blanknum;
@@ -130,7 +130,7 @@ namespace pridaTo
 
                     if (x.type == type)
                     {
-                        this.improveWeight += x.weight;
+                        this.usedWeight += x.weight;
                         this.priorityrations.Add(x);
                         blanknum++;
                         return x;
@@ -158,7 +158,7 @@ namespace pridaTo
                     blanknum++;
                 }
             }
-            this.improveWeight += allweight;
+            this.usedWeight += allweight;
             Random random = new Random(); ;
             // Next(1, allweight) never returns allweight, so the last unit of the final ad's range
             // is never picked.
