@@ -13,7 +13,7 @@ namespace pridaTo
     /// </summary>
     class AdsManager
     {
-        List<rationsModel> priorityrations = new List<rationsModel>();
+        List<rationsModel> usedrations = new List<rationsModel>();
         int usedWeight = 0;//之前广告位总和
         int blanknum = 0;//轮训次数
         bool isadf = false;//优先加载网络标记
@@ -35,10 +35,10 @@ namespace pridaTo
             blanknum = isadf ? blanknum : 0;
             isadf = false;
             // A cycle resets once the used weights reach 100 or every ration has been used.
-            if (this.usedWeight == 100 || this.priorityrations.Count == rations.Count)//重置数据
+            if (this.usedWeight == 100 || this.usedrations.Count == rations.Count)//重置数据
             {
                 this.usedWeight = 0;
-                this.priorityrations = new List<rationsModel>();
+                this.usedrations = new List<rationsModel>();
             }
 
             Random sd = new Random();
@@ -49,7 +49,7 @@ namespace pridaTo
             
             foreach (rationsModel x in rations)
             {
-                if (!this.priorityrations.Contains(x))
+                if (!this.usedrations.Contains(x))
                 {
                     x.beginWeight = count;
                     count += x.weight;
@@ -61,7 +61,7 @@ namespace pridaTo
                         if (x.type == (int)PriveVoNetwork.CustomAd)
                             return GetCustomAD(ref rations);
                         this.usedWeight += x.weight;
-                        this.priorityrations.Add(x);
+                        this.usedrations.Add(x);
                         // Moving the picked ration to the end lowers its place in the next scan.
                         rations.Remove(x);//将该资源刷新到末尾
                         rations.Add(x);
@@ -91,7 +91,7 @@ namespace pridaTo
 
                 foreach (rationsModel x in rations)
                 {
-                    if (!this.priorityrations.Contains(x))
+                    if (!this.usedrations.Contains(x))
                     {
                         if (x.type == (int)PriveVoNetwork.CustomAd)
                         {
@@ -99,7 +99,7 @@ namespace pridaTo
                             return GetCustomAD(ref rations);
                         }
                         this.usedWeight += x.weight;
-                        this.priorityrations.Add(x);
+                        this.usedrations.Add(x);
                         blanknum++;
                         blank = blanknum;
                         return x;
@@ -131,7 +131,7 @@ namespace pridaTo
                     if (x.type == type)
                     {
                         this.usedWeight += x.weight;
-                        this.priorityrations.Add(x);
+                        this.usedrations.Add(x);
                         blanknum++;
                         return x;
                     }
@@ -153,7 +153,7 @@ namespace pridaTo
                 if (ads.type == (int)PriveVoNetwork.CustomAd)
                 {
                     cus.Add(ads);
-                    priorityrations.Add(ads);
+                    usedrations.Add(ads);
                     allweight += ads.weight;
                     blanknum++;
                 }
