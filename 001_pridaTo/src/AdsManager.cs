@@ -41,10 +41,10 @@ namespace pridaTo
                 this.usedrations = new List<rationsModel>();
             }
 
-            Random sd = new Random();
+            Random random = new Random();
             // Draws from the weight left over; e.g. with 30 used, Next(1, 70) returns 1 to 69.
             // Next's upper bound is exclusive, so the last point is never drawn.
-            int weight = sd.Next(1, 100 - this.usedWeight);
+            int weight = random.Next(1, 100 - this.usedWeight);
             int count = 0;
             
             foreach (rationsModel x in rations)
@@ -159,7 +159,7 @@ namespace pridaTo
                 }
             }
             this.usedWeight += allweight;
-            Random random = new Random(); ;
+            Random random = new Random();
             // Next(1, allweight) never returns allweight, so the last unit of the final ad's range
             // is never picked.
             int weight = random.Next(1, allweight);
