@@ -147,9 +147,8 @@ namespace pridaTo
             List<rationsModel> cus = new List<rationsModel>();
             int allweight = 0;
             int count = 0;
-            foreach (rationsModel x in rations)
+            foreach (rationsModel ads in rations)
             {
-                rationsModel ads = x;
                 if (ads.type == (int)PriveVoNetwork.CustomAd)
                 {
                     cus.Add(ads);
@@ -163,9 +162,8 @@ namespace pridaTo
             // Next(1, allweight) never returns allweight, so the last unit of the final ad's range
             // is never picked.
             int weight = random.Next(1, allweight);
-            foreach (rationsModel x in cus)
+            foreach (rationsModel ads in cus)
             {
-                rationsModel ads = x;
                 ads.beginWeight = count;
                 count += ads.weight;
                 ads.endWeight = count;
