@@ -262,7 +262,7 @@ namespace pridaTo
                 {
                     latitude = "&ll=" + PriveVoConfig.Longitude + "," + PriveVoConfig.Latitude;
                 }
-                if (_ration.type == 27)
+                if (_ration.type == (int)PriveVoNetwork.PremiumAd)
                 {
                     webclient.Headers["c"]
                     = webclient.Headers["c"]
@@ -485,7 +485,7 @@ namespace pridaTo
         }
         private void replaceAD()
         {
-            if (adcontent.ad_type == 2)
+            if (adcontent.ad_type == (int)PriveVoADShow.ImageTitle)
                 grid.Visibility = Visibility.Visible;
             else
                 image.Visibility = Visibility.Visible;
@@ -495,7 +495,7 @@ namespace pridaTo
         void webb_LoadCompleted(object sender, System.Windows.Navigation.NavigationEventArgs e)
         {
 
-            if (adcontent.ad_type == 6 || adcontent.ad_type == 7)
+            if (adcontent.ad_type == (int)PriveVoADShow.HTML5 || adcontent.ad_type == (int)PriveVoADShow.GIF)
             {
                 webb.Visibility = Visibility.Visible;
                 _PriveVoView.AdReplace();

@@ -954,7 +954,7 @@ namespace pridaTo
                 string mNid = null;
                 // For these network types the nid set by the adapter is reported. For all others,
                 // the previous ration's nid is used.
-                if (nid != null && (type == 48 || type == 54 || type == 45))
+                if (nid != null && (type == (int)PriveVoNetwork.WelrovoAd || type == (int)PriveVoNetwork.RecommendAd || type == (int)PriveVoNetwork.ExchangeAd))
                     mNid = nid;
                 else
                     mNid = prevration.nid;
