@@ -265,7 +265,6 @@ namespace pridaTo
                 if (_ration.type == (int)PriveVoNetwork.PremiumAd)
                 {
                     webclient.Headers["c"]
-                    = webclient.Headers["c"]
                     = MD5.MD5Core.GetHashString(_PriveVoView.AppID
                     + _ration.type
                     + PriveVoConfig.tempCountry
