@@ -317,8 +317,7 @@ namespace pridaTo
                 return;
             }
             adcontent = new PriveVoModel();
-            string stringJson = downloadedString;
-            adcontent = Common.Common.GetJsonToModel<PriveVoModel>(stringJson);
+            adcontent = Common.Common.GetJsonToModel<PriveVoModel>(downloadedString);
             if (adcontent != null)
             {
                 _PriveVoView.exclick = adcontent.metrics_url;
