@@ -84,9 +84,9 @@ namespace pridaTo
                 {
                     case PriveVoClicked.OpenWeb:
                         //打开网页
-                        WebBrowser = new WebBrowserTask();
-                        WebBrowser.Uri = new Uri(adcontent.redirect_url);
-                        WebBrowser.Show();
+                        webBrowserTask = new WebBrowserTask();
+                        webBrowserTask.Uri = new Uri(adcontent.redirect_url);
+                        webBrowserTask.Show();
                         isShow = true;
                         break;
                     case PriveVoClicked.DownloadApp:
@@ -194,7 +194,7 @@ namespace pridaTo
         }
 
         #endregion
-        private Microsoft.Phone.Tasks.WebBrowserTask WebBrowser;
+        private Microsoft.Phone.Tasks.WebBrowserTask webBrowserTask;
         private Color c;
         private Image image;
         private Grid grid;

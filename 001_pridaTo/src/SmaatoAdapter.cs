@@ -25,7 +25,7 @@ namespace pridaTo
         rationsModel _ration;
         PriveVoView _PriveVoView;
         WebClient client;
-        WebBrowserTask WebBrowser;
+        WebBrowserTask webBrowserTask;
         WebBrowser webb;
 
         string ImageURL;
@@ -87,9 +87,9 @@ namespace pridaTo
                 _PriveVoView.AdClick();
             }
             
-            WebBrowser = new WebBrowserTask();
-            WebBrowser.Uri = new Uri(this.Link);
-            WebBrowser.Show();
+            webBrowserTask = new WebBrowserTask();
+            webBrowserTask.Uri = new Uri(this.Link);
+            webBrowserTask.Show();
         }
 
         void webb_ScriptNotify(object sender, NotifyEventArgs e)
