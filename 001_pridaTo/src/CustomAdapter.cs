@@ -352,17 +352,17 @@ namespace pridaTo
                     };
 
                     grid.Background = new SolidColorBrush(c);
-                    Border BorderText = new Border();
-                    BorderText.Margin = new Thickness(5);
-                    BorderText.SetValue(Grid.ColumnProperty, 0);
+                    Border BorderImage = new Border();
+                    BorderImage.Margin = new Thickness(5);
+                    BorderImage.SetValue(Grid.ColumnProperty, 0);
 
-                    BorderText.SetValue(FrameworkElement.DataContextProperty, image);
+                    BorderImage.SetValue(FrameworkElement.DataContextProperty, image);
                     image.Width = 60;
                     image.Height = 60;
                     image.Source = new BitmapImage(new Uri(adcontent.img_url.Replace("_38x38", "_60x60") + "?&redom=" + DateTime.Now.Ticks.ToString()));
                     image.ImageFailed += new EventHandler<ExceptionRoutedEventArgs>(image_ImageFailed);
                     image.ImageOpened += new EventHandler<RoutedEventArgs>(image_ImageOpened);
-                    BorderText.Child = image;
+                    BorderImage.Child = image;
                     TextBlock textBlock = new TextBlock();
                     textBlock.SetValue(Grid.ColumnProperty, 1);
                     textBlock.SetValue(Grid.ColumnSpanProperty, 2);
@@ -382,7 +382,7 @@ namespace pridaTo
                     textBlock.VerticalAlignment = VerticalAlignment.Center;
 
 
-                    grid.Children.Add(BorderText);
+                    grid.Children.Add(BorderImage);
                     grid.Children.Add(textBlock);
                     grid.Visibility = Visibility.Collapsed;
                     _PriveVoView.AddControl(grid);
