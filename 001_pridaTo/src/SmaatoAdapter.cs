@@ -99,13 +99,13 @@ namespace pridaTo
             {
                 // Needs a type-35 entry whose key holds numeric PublisherId and AdSpaceId.
                 string regex = Common.Common.RegKey(_PriveVoView.getinfo, "\"type\":35,\"nname\":\".*\",\"weight\":\\d{1,3},\"priority\":\\d,\"key\":\\{\"PublisherId\":\"\\d+\",\"AdSpaceId\":\"\\d+\"}");
-                SmaatoModel mode1 = Common.Common.GetJsonToModel<SmaatoModel>(regex);
+                SmaatoModel model = Common.Common.GetJsonToModel<SmaatoModel>(regex);
                 string ua = e.Value;
                 string url = "http://soma.smaato.net/oapi/reqAd.jsp?";
                 // The user agent is URL-encoded because it is sent as the device query value.
                 string enua = System.Net.HttpUtility.UrlEncode(ua);
-                string mystr = "adspace=" + mode1.AdSpaceId+"&pub=" 
-                    + mode1.PublisherId + "&beacon=true&device=" + enua + "&format=IMG&response=XML";
+                string mystr = "adspace=" + model.AdSpaceId+"&pub=" 
+                    + model.PublisherId + "&beacon=true&device=" + enua + "&format=IMG&response=XML";
                 client = new WebClient();
                 client.DownloadStringAsync(new Uri(url + mystr));
                 // The handler is attached after the async call starts, which still works because

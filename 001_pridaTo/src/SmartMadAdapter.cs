@@ -35,8 +35,8 @@ namespace pridaTo
             {
                 // Set the Id, which you copied from the webpage http://www.smartmad.com
                 string regkey = Common.Common.RegKey(_PriveVoView.getinfo, "\"type\":26,\"nname\":\".*\",\"weight\":\\d{1,3},\"priority\":\\d,\"key\":\\{\"AppID\":\".+\",\"AdSpaceID\":\"\\d{8}\"}");
-                SmartModel mode1 = Common.Common.GetJsonToModel<SmartModel>(regkey);
-                AdView.SetApplicationID(mode1.AppID);
+                SmartModel model = Common.Common.GetJsonToModel<SmartModel>(regkey);
+                AdView.SetApplicationID(model.AppID);
 
                 // Create the AdView in code
                 // The AdView control is responsible for
@@ -46,7 +46,7 @@ namespace pridaTo
 
                 adview = new AdView
                 {
-                    AdPositionID = mode1.AdSpaceID,       // identify the ad control by this ID
+                    AdPositionID = model.AdSpaceID,       // identify the ad control by this ID
                     IsDebugMode = _ration.testmodel,
                     AdAnimation = AdAnimationType.AdAnimationRotate,
                     AdSize = GetAdSizeType(),
