@@ -104,10 +104,10 @@ namespace pridaTo
                 string url = "http://soma.smaato.net/oapi/reqAd.jsp?";
                 // The user agent is URL-encoded because it is sent as the device query value.
                 string enua = System.Net.HttpUtility.UrlEncode(ua);
-                string mystr = "adspace=" + model.AdSpaceId+"&pub=" 
+                string query = "adspace=" + model.AdSpaceId+"&pub=" 
                     + model.PublisherId + "&beacon=true&device=" + enua + "&format=IMG&response=XML";
                 client = new WebClient();
-                client.DownloadStringAsync(new Uri(url + mystr));
+                client.DownloadStringAsync(new Uri(url + query));
                 // The handler is attached after the async call starts, which still works because
                 // completion is raised later on the UI thread.
                 client.DownloadStringCompleted -= new System.Net.DownloadStringCompletedEventHandler(client_DownloadStringCompleted);
