@@ -154,8 +154,6 @@ namespace pridaTo
                     xele = xele.Element(nameSpace + "ads").Element(nameSpace + "ad");
 
                     XAttribute xa1 = xele.Attribute("type");
-                    XAttribute test1 = xele.Attribute("width");
-                    XAttribute test2 = xele.Attribute("height");
 
                     if (xa1.Value == "IMG")
                     {
