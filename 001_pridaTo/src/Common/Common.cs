@@ -149,11 +149,11 @@ namespace pridaTo.Common
         internal static string RegKey(string json, string regex) {
             // If the pattern does not match, Value is empty, IndexOf returns -1, the start becomes
             // 4 and Substring throws; callers wrap this in try/catch.
-            Match type = Regex.Match(json, regex);
+            Match match = Regex.Match(json, regex);
             // Skips the five characters of key": so the result begins at the key's JSON object,
             // which is then read as the network model.
-            int startOfBranch = type.Value.IndexOf("key\":") + 5;
-            return type.Value.Substring(startOfBranch, type.Value.Length - startOfBranch);
+            int startOfBranch = match.Value.IndexOf("key\":") + 5;
+            return match.Value.Substring(startOfBranch, match.Value.Length - startOfBranch);
         }
     }
 }
