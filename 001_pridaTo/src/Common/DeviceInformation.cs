@@ -82,7 +82,7 @@ namespace pridaTo.Common
                 var uniqueId =
                     (byte[])Microsoft.Phone.Info.DeviceExtendedProperties.GetValue("DeviceUniqueId");
                 string strtemp = "";
-                string strDevideID = "";
+                string strDeviceID = "";
                 // Each byte is padded to three decimal digits, so the ID is always 3 characters
                 // per byte and stays unambiguous; e.g. bytes 7, 42, 255 give "007042255".
                 foreach (byte c in uniqueId)
@@ -98,9 +98,9 @@ namespace pridaTo.Common
                         strtemp = "0"+strtemp;
                     }
                     
-                    strDevideID = strDevideID + strtemp;
+                    strDeviceID = strDeviceID + strtemp;
                 }
-                return strDevideID;
+                return strDeviceID;
             }
         }
         #endregion
