@@ -32,11 +32,11 @@ namespace pridaTo
             get { return _strRedirectURL; }
             set { _strRedirectURL = value; }
         }
-        private string _strMetircURL;
+        private string _strMetricURL;
         public string metrics_url
         {
-            get { return _strMetircURL; }
-            set { _strMetircURL = value; }
+            get { return _strMetricURL; }
+            set { _strMetricURL = value; }
         }
         /// <summary>
         /// Typed as Object rather than string like metrics_url, so callers must cast whatever they
