@@ -184,7 +184,7 @@ namespace pridaTo.Common
         }
 
         /// <summary>
-        /// Adds r.valve to the counter matching r.key and fills any still-empty counters with "0",
+        /// Adds r.value to the counter matching r.key and fills any still-empty counters with "0",
         /// so after one call every count is numeric. Unknown keys change no counts but still
         /// refresh DateTime.
         /// </summary>
@@ -196,9 +196,9 @@ namespace pridaTo.Common
                     // Empty means the row came straight from the Create template; the value is
                     // assigned directly because int.Parse on an empty string would throw.
                     if (String.IsNullOrEmpty(xel.Element("Requests").Value))
-                        xel.Element("Requests").Value = r.valve.ToString();
+                        xel.Element("Requests").Value = r.value.ToString();
                     else
-                        xel.Element("Requests").Value = (int.Parse(xel.Element("Requests").Value) + r.valve).ToString();
+                        xel.Element("Requests").Value = (int.Parse(xel.Element("Requests").Value) + r.value).ToString();
 
                     if (String.IsNullOrEmpty(xel.Element("Impressions").Value))
                         xel.Element("Impressions").Value = "0";
@@ -212,9 +212,9 @@ namespace pridaTo.Common
                         xel.Element("Requests").Value = (0).ToString();
 
                     if (String.IsNullOrEmpty(xel.Element("Impressions").Value))
-                        xel.Element("Impressions").Value = r.valve.ToString();
+                        xel.Element("Impressions").Value = r.value.ToString();
                     else
-                        xel.Element("Impressions").Value = (int.Parse(xel.Element("Impressions").Value) + r.valve).ToString();
+                        xel.Element("Impressions").Value = (int.Parse(xel.Element("Impressions").Value) + r.value).ToString();
 
                     if (String.IsNullOrEmpty(xel.Element("Clicks").Value))
                         xel.Element("Clicks").Value = "0";
@@ -229,9 +229,9 @@ namespace pridaTo.Common
                         xel.Element("Impressions").Value = "0";
 
                     if (String.IsNullOrEmpty(xel.Element("Clicks").Value))
-                        xel.Element("Clicks").Value = r.valve.ToString();
+                        xel.Element("Clicks").Value = r.value.ToString();
                     else
-                        xel.Element("Clicks").Value = (int.Parse(xel.Element("Clicks").Value) + r.valve).ToString();
+                        xel.Element("Clicks").Value = (int.Parse(xel.Element("Clicks").Value) + r.value).ToString();
 
                     if (String.IsNullOrEmpty(xel.Element("Blanks").Value))
                         xel.Element("Blanks").Value = "0";
@@ -246,9 +246,9 @@ namespace pridaTo.Common
                         xel.Element("Clicks").Value = "0";
 
                     if (String.IsNullOrEmpty(xel.Element("Blanks").Value))
-                        xel.Element("Blanks").Value = r.valve.ToString();
+                        xel.Element("Blanks").Value = r.value.ToString();
                     else
-                        xel.Element("Blanks").Value = (int.Parse(xel.Element("Blanks").Value) + r.valve).ToString();
+                        xel.Element("Blanks").Value = (int.Parse(xel.Element("Blanks").Value) + r.value).ToString();
                     break;
                 default:
                     break;

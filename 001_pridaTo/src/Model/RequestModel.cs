@@ -15,6 +15,6 @@ namespace pridaTo.Model
         /// <summary>
         /// 对应类型的值
         /// </summary>
-        internal int valve { get; set; }
+        internal int value { get; set; }
     }
 }
