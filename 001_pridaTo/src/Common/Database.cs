@@ -52,7 +52,7 @@ namespace pridaTo.Common
         {
             var doc = XElement.Parse(xml);
             var eles = doc.Elements("HitTable");
-            var demo = from c in eles
+            var rows = from c in eles
 
                        select new HitTableModel
                        {
@@ -71,27 +71,27 @@ namespace pridaTo.Common
                            #endregion
                        };
 
-            var demoList = demo.ToList();
+            var rowList = rows.ToList();
 
             HitTableModel h = null;
 
             // No break, so if several rows share a nid the last one is kept; only the null check
             // below depends on the result.
-            foreach (var item in demoList)
+            foreach (var item in rowList)
             {
                 if (item.Nid == ration.nid)
                     h = item;
             }
 
             // A new row gets the highest existing ID plus one, e.g. IDs 1, 2 and 5 give 6.
-            // demoList[0] throws if the document has no rows.
+            // rowList[0] throws if the document has no rows.
             if (h == null)
             {
                 //需要创建新的nid节点
                 //获取第一条记录（根据ID倒叙排序），修改其ID，得到新的ID
-                demoList = demoList.OrderByDescending(m => m.ID).ToList();
+                rowList = rowList.OrderByDescending(m => m.ID).ToList();
                 var xel = new XElement("HitTable");
-                var element = new XElement("ID", demoList[0].ID + 1);
+                var element = new XElement("ID", rowList[0].ID + 1);
                 xel.Add(element);
                 element = new XElement("Nid", ration.nid);
                 xel.Add(element);
