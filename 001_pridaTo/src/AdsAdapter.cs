@@ -71,9 +71,7 @@ namespace pridaTo
             Types, null);
             Object[] ob = new Object[1] { model };
 
-            Object obj = ct.Invoke(ob);
-
-            return (AdsAdapter)obj;
+            return (AdsAdapter)ct.Invoke(ob);
         }
         /// <summary>
         /// 外部请求接口
