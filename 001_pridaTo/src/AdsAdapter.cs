@@ -56,7 +56,7 @@ namespace pridaTo
         /// <summary>
         /// 构造相应的适配器
         /// </summary>
-        private static AdsAdapter getNetworkAdapter(string filename, rationsModel model)
+        private static AdsAdapter getNetworkAdapter(string typeName, rationsModel model)
         {
             // Looks the adapter type up by name in the assembly "welrovo-WP7-sdk"; the type must
             // have a public constructor taking a single rationsModel.
@@ -65,7 +65,7 @@ namespace pridaTo
             Type[] Types = new Type[1];
             Types[0] = typeof(rationsModel);
             // Returns null for an unknown name, and the following GetConstructor call then throws.
-            Type type = module.GetType(filename);
+            Type type = module.GetType(typeName);
             ConstructorInfo ct = type.GetConstructor(BindingFlags.Instance |
             BindingFlags.Public, Type.DefaultBinder,
             Types, null);
