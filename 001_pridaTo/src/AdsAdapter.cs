@@ -172,7 +172,7 @@ namespace pridaTo
             {
                 // Loading by name is used only as a presence test; any of the caught load failures
                 // mean the assembly is absent.
-                Assembly asm = System.Reflection.Assembly.Load(filename);
+                Assembly.Load(filename);
                 isPresent = true;
             }
             catch (System.IO.FileNotFoundException)
