@@ -10,7 +10,6 @@ using Prironor.calnoNo.WindowsPhone.Models;
 using Prironor.calnoNo.WindowsPhone.Views;
 using pridaTo.Common;
 using pridaTo.Model;
-using pridaTo.Utils;
 
 namespace pridaTo
 {

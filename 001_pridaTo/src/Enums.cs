@@ -50,8 +50,3 @@ namespace pridaTo
         GIF = 7,
     }
 }
-
-namespace pridaTo.Utils
-{
-    // Imported by CalnoNoAdapter, which uses nothing from it.
-}
