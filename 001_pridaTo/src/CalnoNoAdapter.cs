@@ -29,17 +29,17 @@ namespace pridaTo
         /// Fallback timer. It fires once, stops itself, marks the load as failed and hands control
         /// on.
         /// </summary>
-        DispatcherTimer airError = new DispatcherTimer();
+        DispatcherTimer timeoutTimer = new DispatcherTimer();
 
         internal CalnoNoAdapter(PriveVoView PriveVoView, rationsModel ration)
         {
             this._PriveVoView = PriveVoView;
             _ration = ration;
-            airError.Interval = new TimeSpan(0,0,20);
+            timeoutTimer.Interval = new TimeSpan(0,0,20);
             // Removing before adding keeps one handler on the timer, so a tick never calls Error
             // twice.
-            airError.Tick -= new EventHandler(airError_Tick);
-            airError.Tick += new EventHandler(airError_Tick);
+            timeoutTimer.Tick -= new EventHandler(timeoutTimer_Tick);
+            timeoutTimer.Tick += new EventHandler(timeoutTimer_Tick);
         }
 
         internal override void handle()
@@ -76,7 +76,7 @@ namespace pridaTo
                 adview.Visibility = Visibility.Collapsed;
                 _PriveVoView.AddControl(adview);
                 // The timeout starts last, so a throw above never leaves a running timer behind.
-                airError.Start();
+                timeoutTimer.Start();
             }
             catch
             {
@@ -101,7 +101,7 @@ namespace pridaTo
             CalnoNoEventHandlers.CalnoNoLoadCompleted -= new EventHandler(CalnoNoEventHandlers_CalnoNoLoadCompleted);
             CalnoNoEventHandlers.CalnoNoClicked -= new EventHandler(CalnoNoEventHandlers_CalnoNoClicked);
             CalnoNoEventHandlers.CalnoNoContentUnloaded -= new EventHandler(CalnoNoEventHandlers_CalnoNoContentUnloaded);
-            airError.Stop();
+            timeoutTimer.Stop();
             isFailure = false;
             adview = null;
         }
@@ -122,9 +122,9 @@ namespace pridaTo
         /// No load within 20 seconds counts as a failure. isFailure then blocks a late
         /// load-completed event from showing the ad.
         /// </summary>
-        void airError_Tick(object sender, EventArgs e)
+        void timeoutTimer_Tick(object sender, EventArgs e)
         {
-            airError.Stop();
+            timeoutTimer.Stop();
             isFailure = true;
             Error();
         }
@@ -145,7 +145,7 @@ namespace pridaTo
                 {
                     // The timer is stopped first so it cannot fire Error after the ad is already
                     // shown.
-                    airError.Stop();
+                    timeoutTimer.Stop();
                     adview.Visibility = Visibility.Visible;
                     // The static display height is set before AdReplace, which swaps this ad in.
                     PriveVoView.Showheight = 77;

@@ -273,7 +273,7 @@ namespace Tests.pridaTo
                 var before = adapter();
                 Open("\"cycle_time\":30,\"adf\":0", Ration("calno1", 57, 100, 1, "\"calnono-example\""));
                 Assert.True(Until(() => adapter() is CalnoNoAdapter && adapter() != before));
-                var fallback = (DispatcherTimer)typeof(CalnoNoAdapter).GetField("airError", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(adapter());
+                var fallback = (DispatcherTimer)typeof(CalnoNoAdapter).GetField("timeoutTimer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(adapter());
                 Assert.True(Ui(() => fallback.IsEnabled));
                 Ui(() => ((CalnoNoAdapter)adapter()).finish());
                 Assert.False(Ui(() => fallback.IsEnabled));
