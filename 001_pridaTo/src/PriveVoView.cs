@@ -958,10 +958,10 @@ namespace pridaTo
                     mNid = nid;
                 else
                     mNid = prevration.nid;
-                string impression = string.Format(PriveVoConfig.urlNull, AppID, mNid, prevration.type, DeviceInformation.GetDeviceID, PriveVoConfig.Client,
+                string url = string.Format(PriveVoConfig.urlNull, AppID, mNid, prevration.type, DeviceInformation.GetDeviceID, PriveVoConfig.Client,
                 ((int)AdType).ToString(), PriveVoConfig.tempCountry) + "&random=" + DateTime.Now.Ticks.ToString();
                 var web = new WebClient();
-                web.DownloadStringAsync(new Uri(impression));
+                web.DownloadStringAsync(new Uri(url));
                 if (WelrovoViewEvent != null)
                     WelrovoViewEvent(this, new DescriptionEventArgs(AdType, DescriptionEventArgs.AdStatus.ADFAILURE));
                 // After an empty fill, the next attempt comes in 2 seconds instead of after the
@@ -986,12 +986,12 @@ namespace pridaTo
                 // never reset.
                 if (!IsAudience)
                 {
-                    string impression = string.Format(PriveVoConfig.urlAudience, AppID, DeviceInformation.GetDeviceID, PriveVoConfig.SDKVersion,
+                    string url = string.Format(PriveVoConfig.urlAudience, AppID, DeviceInformation.GetDeviceID, PriveVoConfig.SDKVersion,
                PriveVoConfig.UserVersion + "", PriveVoConfig.NetWorkType, HttpUtility.UrlEncode(NetWorkInformation.MobileOperator),
                 HttpUtility.UrlEncode(DeviceInformation.Manufacturer), HttpUtility.UrlEncode(DeviceInformation.Name), AdsManager.ActualWidth + "x" + AdsManager.ActualHeight, "", "",
                 DeviceInformation.TotalMemory, PriveVoConfig.Country.ToLower(), PriveVoConfig.Province + "," + PriveVoConfig.City, PriveVoConfig.Longitude + "," + PriveVoConfig.Latitude);
                     var web = new WebClient();
-                    web.DownloadStringAsync(new Uri(impression));
+                    web.DownloadStringAsync(new Uri(url));
                     IsAudience = true;
                 }
             }
