@@ -98,8 +98,8 @@ namespace pridaTo
             try
             {
                 // Needs a type-35 entry whose key holds numeric PublisherId and AdSpaceId.
-                string regex = Common.Common.RegKey(_PriveVoView.getinfo, "\"type\":35,\"nname\":\".*\",\"weight\":\\d{1,3},\"priority\":\\d,\"key\":\\{\"PublisherId\":\"\\d+\",\"AdSpaceId\":\"\\d+\"}");
-                SmaatoModel model = Common.Common.GetJsonToModel<SmaatoModel>(regex);
+                string regkey = Common.Common.RegKey(_PriveVoView.getinfo, "\"type\":35,\"nname\":\".*\",\"weight\":\\d{1,3},\"priority\":\\d,\"key\":\\{\"PublisherId\":\"\\d+\",\"AdSpaceId\":\"\\d+\"}");
+                SmaatoModel model = Common.Common.GetJsonToModel<SmaatoModel>(regkey);
                 string ua = e.Value;
                 string url = "http://soma.smaato.net/oapi/reqAd.jsp?";
                 // The user agent is URL-encoded because it is sent as the device query value.
