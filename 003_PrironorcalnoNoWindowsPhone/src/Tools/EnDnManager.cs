@@ -6,7 +6,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
     /// <summary>
     /// 加密解密入口
     /// </summary>
-    public class EnDnManger
+    public class EnDnManager
     {
         /// <summary>
         /// 加密及添加请求任务
