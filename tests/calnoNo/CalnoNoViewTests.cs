@@ -180,11 +180,11 @@ namespace Tests.calnoNo
             Sdk.Reset();
             string data = null;
             while (data == null || !data.Contains("-"))
-                EnDnManager.Entry("{\"AI\":\"calnono-example\",\"SID\":\"form\"}", (text, action, uri) => data = text, null, "online");
+                EnDnManager.Encrypt("{\"AI\":\"calnono-example\",\"SID\":\"form\"}", (text, action, uri) => data = text, null, "online");
             data = data.Replace('-', '+').Replace('_', '/'); // the same text in plain base64, which the server reads too
             string reply = null;
             var client = new MtRequestClient(new Dictionary<string, object> { { "data", data } });
-            client.DownloadStringCompleted += (s, e) => { if (e.Error != null) reply = e.Error.Message; else EnDnManager.Dntry(e.Result, r => reply = r); };
+            client.DownloadStringCompleted += (s, e) => { if (e.Error != null) reply = e.Error.Message; else EnDnManager.Decrypt(e.Result, r => reply = r); };
             client.DownloadStringAsync(new Uri(ConstDataController.BaseUri, "online"));
             Assert.True(TestPhone.Until(() => reply != null, 10000));
             Assert.Contains("\"CF\":\"1\"", reply);

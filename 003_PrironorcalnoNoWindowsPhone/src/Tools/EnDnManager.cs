@@ -15,7 +15,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         /// <param name="_action"></param>
         /// <param name="_targetAction"></param>
         /// <param name="requestURI"></param>
-        public static void Entry(string _dataStr, Action<string, Action<string>,string> _action, Action<string> _targetAction,string requestURI)
+        public static void Encrypt(string _dataStr, Action<string, Action<string>,string> _action, Action<string> _targetAction,string requestURI)
         {
             try
             {
@@ -37,7 +37,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         /// </summary>
         /// <param name="_dataStr">响应数据</param>
         /// <param name="_action"></param>
-        public static void Dntry(string _dataStr, Action<string> _action)
+        public static void Decrypt(string _dataStr, Action<string> _action)
         {
             try
             {

@@ -214,7 +214,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
 
 
                 // 请求发送开始.
-                EnDnManager.Entry(_RequestOnlineStr, RequestStart, OnlineComplate, "online");
+                EnDnManager.Encrypt(_RequestOnlineStr, RequestStart, OnlineComplate, "online");
             }
            
         }
@@ -256,7 +256,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                     if (!string.IsNullOrEmpty(e.Result))
                     {
                         // 【开始解密日志对象】
-                        EnDnManager.Dntry(e.Result, _action);
+                        EnDnManager.Decrypt(e.Result, _action);
                     }
                 }
             };
@@ -310,7 +310,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                         // Setting this here makes CalnoNo_NextAD's 15-second gate count from this
                         // first ad request.
                         PreviouRequest = DateTime.Now;
-                        EnDnManager.Entry(adRequestStr, RequestStart, GetAdListComplate, "ads");
+                        EnDnManager.Encrypt(adRequestStr, RequestStart, GetAdListComplate, "ads");
                     }
                     break;
                 // This code is final: SDKExit is raised before the error is reported, and there is
@@ -406,7 +406,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                                 _showBannerJson = JsonTools.Serialization<RequestBannerShow>(_bannerShowObj);
                                 // The display is reported only after the page has loaded, and the
                                 // reply goes to ShowBannerComplate.
-                                EnDnManager.Entry(_showBannerJson, RequestStart, ShowBannerComplate, "banner/show");
+                                EnDnManager.Encrypt(_showBannerJson, RequestStart, ShowBannerComplate, "banner/show");
 
 
                                 // [显示的时候才开始计算时间.]
@@ -539,7 +539,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                 RequestCompleted = false;
 
                 // True means a request was sent, not that an ad has arrived.
-                EnDnManager.Entry(adRequestStr, RequestStart, GetAdListComplate, "ads");
+                EnDnManager.Encrypt(adRequestStr, RequestStart, GetAdListComplate, "ads");
                 return true;
             }
             else

@@ -58,7 +58,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
                         CanShowCompleted = false;
                         RequestADShow request = new RequestADShow(CurrentADID);
                         string value = JsonTools.Serialization<RequestADShow>(request);
-                        EnDnManager.Entry(value, RequestController.RequestStart, this.ADShowCompleted, "ad/show");
+                        EnDnManager.Encrypt(value, RequestController.RequestStart, this.ADShowCompleted, "ad/show");
                     }
                 });
                 ConstDataController.WBADView.NavigationFailed += new NavigationFailedEventHandler((_, __) =>
@@ -197,7 +197,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
             {
                 RequestADShowFinished finReq = new RequestADShowFinished(CurrentADID);
                 string reqValue = JsonTools.Serialization<RequestADShowFinished>(finReq);
-                EnDnManager.Entry(reqValue, RequestController.RequestStart, this.ADShowFinishedCompleted, "ad/finish");
+                EnDnManager.Encrypt(reqValue, RequestController.RequestStart, this.ADShowFinishedCompleted, "ad/finish");
             }
 
             SB_UnLoaded.Stop();

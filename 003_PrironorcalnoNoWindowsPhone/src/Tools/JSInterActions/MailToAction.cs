@@ -30,7 +30,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
 
                 string value = JsonTools.Serialization<RequestADShow>(request);
 
-                EnDnManager.Entry(value, RequestController.RequestStart, this.ADShowCompleted, "ad/show");
+                EnDnManager.Encrypt(value, RequestController.RequestStart, this.ADShowCompleted, "ad/show");
             }
         }
 

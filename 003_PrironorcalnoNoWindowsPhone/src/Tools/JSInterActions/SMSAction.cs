@@ -26,7 +26,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
                 RequestID = RequestController.CurrentADID;
                 RequestADShow adshow = new RequestADShow(RequestController.CurrentADID);
                 string tostring = JsonTools.Serialization<RequestADShow>(adshow);
-                EnDnManager.Entry(tostring, RequestController.RequestStart, ADShowCompleted, "ad/show");
+                EnDnManager.Encrypt(tostring, RequestController.RequestStart, ADShowCompleted, "ad/show");
             }
         }
 

@@ -29,7 +29,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
                 RequestID = RequestController.CurrentADID;
                 RequestADShow _rADShow = new RequestADShow(RequestController.CurrentADID);
                 string _rSerialize = JsonTools.Serialization<RequestADShow>(_rADShow);
-                EnDnManager.Entry(_rSerialize, RequestController.RequestStart, ADShowCompleted, "ad/show");
+                EnDnManager.Encrypt(_rSerialize, RequestController.RequestStart, ADShowCompleted, "ad/show");
             }
         }
 
