@@ -136,7 +136,7 @@ namespace Tests.calnoNo
             Assert.True(Sdk.Wait("banner/show"));
             // an ad whose banner page the server does not have
             string reply = "{\"STEP\":\"2\",\"CF\":\"1\",\"MSG\":\"ok\",\"HN\":\"http://ad.adservice.example/page/\",\"IDL\":[{\"ID\":\"1009\",\"BU\":\"banner?id=1009\",\"AA\":{\"ADDR\":\"ad?id=1009\"}}]}";
-            TestPhone.Ui(() => typeof(RequestController).GetMethod("GetAdListComplate", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { reply }));
+            TestPhone.Ui(() => typeof(RequestController).GetMethod("GetAdListCompleted", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { reply }));
             Assert.True(Sdk.Wait("banner", 2));
             phone.Wait(300);
 

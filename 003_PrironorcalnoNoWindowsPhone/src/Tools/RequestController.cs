@@ -214,7 +214,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
 
 
                 // 请求发送开始.
-                EnDnManager.Encrypt(_RequestOnlineStr, RequestStart, OnlineComplate, "online");
+                EnDnManager.Encrypt(_RequestOnlineStr, RequestStart, OnlineCompleted, "online");
             }
            
         }
@@ -271,7 +271,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         ///①如果上线的返回码不是成功,则在可重试的次数内重新开始上线计时过程.
         ///② 如果返回成功,且步骤为在线广告,则执行AdRequest.
         ///</remark>
-        static void OnlineComplate(string onlineJson)
+        static void OnlineCompleted(string onlineJson)
         {
             // 反序列化返回的上线对象.
             ResponseOnline _responseOnline = JsonTools.DeSerialize<ResponseOnline>(onlineJson);
@@ -310,7 +310,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                         // Setting this here makes CalnoNo_NextAD's 15-second gate count from this
                         // first ad request.
                         PreviouRequest = DateTime.Now;
-                        EnDnManager.Encrypt(adRequestStr, RequestStart, GetAdListComplate, "ads");
+                        EnDnManager.Encrypt(adRequestStr, RequestStart, GetAdListCompleted, "ads");
                     }
                     break;
                 // This code is final: SDKExit is raised before the error is reported, and there is
@@ -353,7 +353,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         /// 【广告请求成功的处理】
         /// ④拿到返回的JSON,开始加载Banner.
         /// </remarks>
-        static void GetAdListComplate(string responseADJson)
+        static void GetAdListCompleted(string responseADJson)
         {
             // 缓存显示Banner的Json数据包
             string _showBannerJson = string.Empty;
@@ -405,8 +405,8 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                                 RequestBannerShow _bannerShowObj = new RequestBannerShow(CurrentADID);
                                 _showBannerJson = JsonTools.Serialization<RequestBannerShow>(_bannerShowObj);
                                 // The display is reported only after the page has loaded, and the
-                                // reply goes to ShowBannerComplate.
-                                EnDnManager.Encrypt(_showBannerJson, RequestStart, ShowBannerComplate, "banner/show");
+                                // reply goes to ShowBannerCompleted.
+                                EnDnManager.Encrypt(_showBannerJson, RequestStart, ShowBannerCompleted, "banner/show");
 
 
                                 // [显示的时候才开始计算时间.]
@@ -466,7 +466,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         /// <remark>[显示Banner的回调]
         /// ①返回码为2,则认为Session ID 过期了.重新上线.
         /// </remark>
-        static void ShowBannerComplate(string bannerShowJson)
+        static void ShowBannerCompleted(string bannerShowJson)
         {
             // [显示的时候才开始计算时间.]
             ConstDataController.GetBorder();
@@ -539,7 +539,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                 RequestCompleted = false;
 
                 // True means a request was sent, not that an ad has arrived.
-                EnDnManager.Encrypt(adRequestStr, RequestStart, GetAdListComplate, "ads");
+                EnDnManager.Encrypt(adRequestStr, RequestStart, GetAdListCompleted, "ads");
                 return true;
             }
             else
@@ -556,7 +556,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         /// <summary>
         /// 资源完成的通知事件.订阅和退订是线程安全的.
         /// </summary>
-        public static event EventHandler<ResourceEventArgs> ResourceComplated;
+        public static event EventHandler<ResourceEventArgs> ResourceCompleted;
 
         /// <summary>
         /// 事件通知方法
@@ -564,9 +564,9 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         private static void NotificationResource(BitmapImage bitmap, string falg)
         {
             // The sender is null because the event is static.
-            if (ResourceComplated != null)
+            if (ResourceCompleted != null)
             {
-                ResourceComplated(null, new ResourceEventArgs(bitmap, falg));
+                ResourceCompleted(null, new ResourceEventArgs(bitmap, falg));
             }
         }
 

@@ -173,7 +173,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
             if (DesignerProperties.IsInDesignTool)
                 return;
 
-            RequestController.ResourceComplated += _tempResource = (resourceSender, resourceArgs) =>
+            RequestController.ResourceCompleted += _tempResource = (resourceSender, resourceArgs) =>
             {
                 if (resourceArgs.Error == null)
                 {
@@ -259,7 +259,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
                 _ADTimer.Tick -= ADTimer_Tick;
                 _ADTimer.Stop();
             }
-            RequestController.ResourceComplated -= _tempResource;
+            RequestController.ResourceCompleted -= _tempResource;
             RequestController.SDKExit -= _tempExit;
             ConstDataController.WBBanner.LoadCompleted -= _tempLoadHandler;
             ConstDataController.WBBanner.ScriptNotify -= _tempScriptHandler;
