@@ -85,7 +85,7 @@ namespace Tests.calnoNo
         /// <summary>Sets the time of the last ad request CalnoNo_NextAD counts from.</summary>
         public static void Clock(double? secondsAgo)
         {
-            typeof(RequestController).GetField("PreviouRequest", Hidden).SetValue(null, secondsAgo == null ? null : (object)DateTime.Now.AddSeconds(-secondsAgo.Value));
+            typeof(RequestController).GetField("PreviousRequest", Hidden).SetValue(null, secondsAgo == null ? null : (object)DateTime.Now.AddSeconds(-secondsAgo.Value));
         }
 
         /// <summary>The ad server's requests so far: "online ads banner banner/show ...".</summary>

@@ -30,7 +30,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         /// This is the time of the last ad request, and CalnoNo_NextAD uses it for its 15-second
         /// gate. It stays null until the first ad request or the first CalnoNo_NextAD call.
         /// </summary>
-        private static DateTime? PreviouRequest = null;         // 每次请求的最大时间差.
+        private static DateTime? PreviousRequest = null;         // 每次请求的最大时间差.
         /// <summary>
         /// These are delays in seconds. Entries are taken from the front, and this class only ever
         /// removes them. Once the list is empty, ReTryOnline stops retrying and raises SDKExit.
@@ -309,7 +309,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                         adRequestStr = JsonTools.Serialization<RequestAD>(_requestAdObj);
                         // Setting this here makes CalnoNo_NextAD's 15-second gate count from this
                         // first ad request.
-                        PreviouRequest = DateTime.Now;
+                        PreviousRequest = DateTime.Now;
                         EnDnManager.Encrypt(adRequestStr, RequestStart, GetAdListCompleted, "ads");
                     }
                     break;
@@ -512,20 +512,20 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                 return false;
 
             // 请求计时任务.
-            if (PreviouRequest == null)
+            if (PreviousRequest == null)
             {
                 // The first call only starts the clock and sends nothing.
-                PreviouRequest = DateTime.Now;
+                PreviousRequest = DateTime.Now;
                 return false;
             }
 
             // 请求间隔时间最少为15秒.
-            if ((DateTime.Now - PreviouRequest.Value).TotalSeconds >= 15)
+            if ((DateTime.Now - PreviousRequest.Value).TotalSeconds >= 15)
             {
                 // The clock is reset before sending, so a request that fails still uses its
                 // 15-second window. For example, a call at 0 s starts the clock, a call at 10 s is
                 // refused and a call at 16 s is sent.
-                PreviouRequest = DateTime.Now;
+                PreviousRequest = DateTime.Now;
 
                 // 开启广告请求的步骤.
                 string adRequestStr = string.Empty;
