@@ -561,12 +561,12 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         /// <summary>
         /// 事件通知方法
         /// </summary>
-        private static void NotificationResource(BitmapImage bitmap, string falg)
+        private static void NotificationResource(BitmapImage bitmap, string flag)
         {
             // The sender is null because the event is static.
             if (ResourceCompleted != null)
             {
-                ResourceCompleted(null, new ResourceEventArgs(bitmap, falg));
+                ResourceCompleted(null, new ResourceEventArgs(bitmap, flag));
             }
         }
 
