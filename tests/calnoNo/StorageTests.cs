@@ -28,7 +28,7 @@ namespace Tests.calnoNo
             Assert.Equal(new SKColor(200, 100, 50), back.GetPixel(1, 2));
             Assert.Equal(new SKColor(10, 20, 30), back.GetPixel(0, 0));
 
-            IsolatedStorageTools.DeletedFile(paths[0]);
+            IsolatedStorageTools.DeleteFile(paths[0]);
             Assert.Single(IsolatedStorageTools.ReadResourceFiles(new List<string>(paths)));
 
             IsolatedStorageTools.SetIsolatedSetting("calnono_test", "kept");

@@ -301,7 +301,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         public
         static
         void
-        DeletedFile(string _filePath)
+        DeleteFile(string _filePath)
         {
             using (IsolatedStorageFile _storage = IsolatedStorageFile.GetUserStoreForApplication())
             {
