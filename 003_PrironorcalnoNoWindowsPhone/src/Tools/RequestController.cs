@@ -231,19 +231,19 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                 return;
 
             // A new client is created for each request.
-            MtRequestClient _RequestOnlineMC = new MtRequestClient();
+            MtRequestClient _requestClient = new MtRequestClient();
 
 
             // The encrypted payload is sent under the key "data".
             object[] objectArray = { "data", EnDnStr };
-            _RequestOnlineMC.SetData(objectArray);
+            _requestClient.SetData(objectArray);
 
             // GETPOST.
             DownloadStringCompletedHandler _downloadHandler = null;
             // The handler detaches itself on its first completion.
-            _RequestOnlineMC.DownloadStringCompleted += _downloadHandler = (obj, e) =>
+            _requestClient.DownloadStringCompleted += _downloadHandler = (obj, e) =>
             {
-                _RequestOnlineMC.DownloadStringCompleted -= _downloadHandler;
+                _requestClient.DownloadStringCompleted -= _downloadHandler;
                 // Any transport error takes the registration retry path, even for "ads" or
                 // "banner/show".
                 if (e.Error != null)
@@ -261,7 +261,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                 }
             };
             // requesturi is relative to BaseUri, for example "ads" or "banner/show".
-            _RequestOnlineMC.DownloadStringAsync(new Uri(ConstDataController.BaseUri, requesturi));
+            _requestClient.DownloadStringAsync(new Uri(ConstDataController.BaseUri, requesturi));
         }
 
         /// <summary>
