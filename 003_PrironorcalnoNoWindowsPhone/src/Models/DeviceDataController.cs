@@ -111,7 +111,7 @@ namespace Prironor.calnoNo.WindowsPhone.Models
         /// <summary>
         /// 手机制造商
         /// </summary>
-        public static string SIM
+        public static string Manufacturer
         {
             get { return DeviceStatus.DeviceManufacturer; }
         }

@@ -202,7 +202,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                                             DeviceDataController.AppName,
                                             DeviceDataController.AppVersion,
                                             DeviceDataController.DeviceName,
-                                            DeviceDataController.SIM,
+                                            DeviceDataController.Manufacturer,
                                             DeviceDataController.Operators,
                                             DeviceDataController.SystemName,
                                             DeviceDataController.SystemVersion,
