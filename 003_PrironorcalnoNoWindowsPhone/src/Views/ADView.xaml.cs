@@ -66,18 +66,18 @@ namespace Prironor.calnoNo.WindowsPhone.Views
                     progressBar.IsIndeterminate = false;
                     progressBar.Visibility = Visibility.Collapsed;
                 });
-                ConstDataController.WBADView.ScriptNotify += new EventHandler<NotifyEventArgs>((_, __) =>
+                ConstDataController.WBADView.ScriptNotify += new EventHandler<NotifyEventArgs>((_, notifyArgs) =>
                 {
-                    if (string.IsNullOrEmpty(__.Value))
+                    if (string.IsNullOrEmpty(notifyArgs.Value))
                         return;
 
-                    string[] temps = __.Value.Split(new char[] { ';' });
-                    if (temps.Length < 3)
+                    string[] parts = notifyArgs.Value.Split(new char[] { ';' });
+                    if (parts.Length < 3)
                         return;
 
-                    string value = System.Net.HttpUtility.UrlDecode(temps[1]);
-                    if (!string.IsNullOrEmpty(temps[0]))
-                        Tools.JSInterActions.JSInterActionManager.CallSDK(temps[0], value, ConstDataController.WBADView, temps[2]);
+                    string value = System.Net.HttpUtility.UrlDecode(parts[1]);
+                    if (!string.IsNullOrEmpty(parts[0]))
+                        Tools.JSInterActions.JSInterActionManager.CallSDK(parts[0], value, ConstDataController.WBADView, parts[2]);
                 });
                 currentUri = new Uri(ConstDataController.CurrentADUri);
 

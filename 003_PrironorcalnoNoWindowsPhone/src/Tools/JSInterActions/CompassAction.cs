@@ -37,9 +37,9 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
 
                     }
                     compassValue = double.NaN;
-                    JSInterActionManager.compass.CurrentValueChanged += delegate(object s, SensorReadingEventArgs<CompassReading> __)
+                    JSInterActionManager.compass.CurrentValueChanged += delegate(object s, SensorReadingEventArgs<CompassReading> e)
                     {
-                        compassValue = __.SensorReading.TrueHeading;
+                        compassValue = e.SensorReading.TrueHeading;
                         browser.Dispatcher.BeginInvoke(delegate()
                         {
                             returnValue = "[{\"heading\":\"" + compassValue.ToString() + "\"}]";
