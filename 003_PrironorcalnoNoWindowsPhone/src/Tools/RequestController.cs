@@ -248,7 +248,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
                 // "banner/show".
                 if (e.Error != null)
                 {
-                    RequestController.ReTryOnline(e.Error as Exception);
+                    RequestController.ReTryOnline(e.Error);
                 }
                 else
                 {

@@ -180,7 +180,7 @@ namespace Prironor.calnoNo.WindowsPhone.Views
                     switch (resourceArgs.ResourceFlag)
                     {
                         case "banner_bg":
-                            bd_bg.Background = new ImageBrush() { ImageSource = (ImageSource)resourceArgs.Result };
+                            bd_bg.Background = new ImageBrush() { ImageSource = resourceArgs.Result };
                             break;
                         case "banner_fg":
                             break;
