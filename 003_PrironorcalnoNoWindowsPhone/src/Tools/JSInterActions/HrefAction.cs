@@ -14,8 +14,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
                 WebBrowserTask task = new WebBrowserTask();
                 UriBuilder ub = new UriBuilder(jsBody.ADDR);
 
-                Uri uri = ub.Uri;
-                task.Uri = uri;
+                task.Uri = ub.Uri;
                 task.Show();
             }
         }

@@ -12,10 +12,9 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
         public override void DoAction(WebBrowser browser, JSBodyBase jsBodyBase, string callBackID = "")
         {
             JSBody body = jsBodyBase as JSBody;
-            string sss = body.ADDR;
             MarketplaceDetailTask marketplaceDetailTask = new MarketplaceDetailTask
             {
-                ContentIdentifier = sss
+                ContentIdentifier = body.ADDR
             };
             marketplaceDetailTask.Show();
         }

@@ -16,8 +16,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
             JSBody body = jsBodyBase as JSBody;
             if (JSInterActionManager.vibrate == null)
                 JSInterActionManager.vibrate = VibrateController.Default;
-            VibrateController controller = JSInterActionManager.vibrate;
-            controller.Start(TimeSpan.FromMilliseconds(double.Parse(body.ADDR)));
+            JSInterActionManager.vibrate.Start(TimeSpan.FromMilliseconds(double.Parse(body.ADDR)));
         }
         #endregion
     }
