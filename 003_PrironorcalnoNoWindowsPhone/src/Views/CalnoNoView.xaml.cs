@@ -27,16 +27,7 @@ using System.Runtime.Serialization.Json;
 
 
 
-using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Ink;
-using System.Windows.Media;
-using System.Windows.Media.Animation;
-using System.Runtime.Serialization.Json;
 using Microsoft.Phone.Tasks;
-using Microsoft.Phone.Net.NetworkInformation;
-using System.Windows.Threading;
-using Microsoft.Phone.Controls;
 
 
 namespace Prironor.calnoNo.WindowsPhone.Views
