@@ -2,7 +2,7 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.Security
 {
     public abstract class EnDnBase
     {
-        public virtual string Encrypt(string _cryptText)
+        public virtual string Encrypt(string _plainText)
         {
             return string.Empty;
         }

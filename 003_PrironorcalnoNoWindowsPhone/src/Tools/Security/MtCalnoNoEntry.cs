@@ -11,13 +11,13 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.Security
     {
         private static readonly byte[] _Key = Encoding.UTF8.GetBytes("calnoNo#AdKey!16");
 
-        public override string Encrypt(string _cryptText)
+        public override string Encrypt(string _plainText)
         {
             using (AesManaged _aes = new AesManaged())
             {
                 _aes.Key = _Key;
                 _aes.GenerateIV();
-                byte[] _plain = Encoding.UTF8.GetBytes(_cryptText);
+                byte[] _plain = Encoding.UTF8.GetBytes(_plainText);
                 byte[] _cipher = _aes.CreateEncryptor().TransformFinalBlock(_plain, 0, _plain.Length);
                 byte[] _all = new byte[_aes.IV.Length + _cipher.Length];
                 Array.Copy(_aes.IV, _all, _aes.IV.Length);
