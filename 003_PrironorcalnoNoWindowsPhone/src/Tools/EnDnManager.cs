@@ -19,10 +19,10 @@ namespace Prironor.calnoNo.WindowsPhone.Tools
         {
             try
             {
-                string entryStr= _EnDnBase.Encrypt(_dataStr);
-                if (!string.IsNullOrEmpty(entryStr))
+                string encryptedStr= _EnDnBase.Encrypt(_dataStr);
+                if (!string.IsNullOrEmpty(encryptedStr))
                 {
-                    _action(entryStr, _targetAction,requestURI);
+                    _action(encryptedStr, _targetAction,requestURI);
                     _action = null;
                 }
             }
