@@ -25,8 +25,8 @@ namespace Prironor.calnoNo.WindowsPhone.Tools.JSInterActions
             {
                 RequestID = RequestController.CurrentADID;
                 RequestADShow adshow = new RequestADShow(RequestController.CurrentADID);
-                string tostring = JsonTools.Serialization<RequestADShow>(adshow);
-                EnDnManager.Encrypt(tostring, RequestController.RequestStart, ADShowCompleted, "ad/show");
+                string value = JsonTools.Serialization<RequestADShow>(adshow);
+                EnDnManager.Encrypt(value, RequestController.RequestStart, ADShowCompleted, "ad/show");
             }
         }
 
