@@ -486,7 +486,8 @@ namespace ShouJiLingShengKu_Client_ChaoLiu
                 MediaElement1.Source = null;
                 Thread.Sleep(100);
                 CurrentProgressBar.Value = 0;
-                DownWebClient.CancelAsync();
+                if (DownWebClient != null)
+                    DownWebClient.CancelAsync();
                 DownWebClient = null;
             }
             catch { }
